@@ -1,0 +1,180 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+using Newtonsoft.Json;
+
+namespace keymanagerV2win_ver2.Modules
+{
+
+    public class CertificateInstallProcess
+    {
+        private UserInfo m_userInfo;
+
+        public void CertificateInstallStart()
+        {
+            // ホスト接続・証明書有効性確認
+            Logger.AddLog(0, "NoUIMode Info : Start HostPortConnect");
+            HostPortConnect();
+            Logger.AddLog(0, "NoUIMode Info : Finish HostPortConnect");
+            // ユーザーID・パスワード認証
+            Logger.AddLog(0, "NoUIMode Info : Start UserIDPasswordConnect");
+            UserIDPasswordConnect();
+            Logger.AddLog(0, "NoUIMode Info : Finish UserIDPasswordConnect");
+            // 招待メール・メールアドレス認証
+            Logger.AddLog(0, "NoUIMode Info : Start InvitationConnect");
+            InvitationConnect();
+            Logger.AddLog(0, "NoUIMode Info : Finish InvitationConnect");
+            // 使用申請
+            Logger.AddLog(0, "NoUIMode Info : Start UsageProcedureStart");
+            UsageProcedureStart();
+            Logger.AddLog(0, "NoUIMode Info : Finish UsageProcedureStart");
+
+            System.Windows.Application.Current.Shutdown();
+        }
+
+        /// <summary>
+        /// 宛先設定
+        /// </summary>
+        private void HostPortConnect()
+        {
+            Connection connection = new Connection();
+
+            // ホスト/ポート接続
+            StringBuilder connErrorMessage = connection.GetStringLength("errorMessage");
+            connection.NoUIStartHostConnectionAndVerifyAsync(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), connErrorMessage);
+
+            ConnectResult connectResult = JsonConvert.DeserializeObject<ConnectResult>(connErrorMessage.ToString());
+            if (!connectResult.isConnected)
+            {
+                Logger.AddLog(0, "NoUIMode Error : " + connectResult.message);
+                System.Windows.Application.Current.Shutdown();
+            }
+            // 認証局証明書インストール
+            if (!connectResult.server_cert_verify.isVerified || !connectResult.server_cert_verify.isTrusted)
+            {
+                StringBuilder errorMessage = connection.GetStringLength("errorMessage");
+                bool ret = connection.NoUIVerifyAndInstallCACertificationAsync(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), errorMessage);
+
+                var installCACertificateResult = JsonConvert.DeserializeObject<InstallCACertificateResult>(errorMessage.ToString());
+                if (!ret)
+                {
+                    Logger.AddLog(0, "NoUIMode Error : " + installCACertificateResult.message.ToString());
+                    System.Windows.Application.Current.Shutdown();
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// ユーザIDパスワード認証
+        /// </summary>
+        private void UserIDPasswordConnect()
+        {
+            Connection connection = new Connection();
+
+            StringBuilder errorMessage = connection.GetStringLength("errorMessage");
+            StringBuilder logonInfo = connection.GetStringLength("logonInfo");
+
+            IntPtr ptr = Marshal.SecureStringToGlobalAllocUnicode(ApplicationStatus.password);
+            string passwd = Marshal.PtrToStringUni(ptr);
+
+            // パスワードに招待コード付けて送る準備
+            string urlSchemeMode = ApplicationStatus.urlSchemeMode;
+            if (urlSchemeMode.Length > 0)
+            {
+                var tab = "\t";
+                passwd += tab + "1" + tab + ApplicationStatus.invitationCode;
+            }
+
+            if (connection.NoUIStartUserPasswordConnectionAsync(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), ApplicationStatus.userID, passwd, ApplicationStatus.strageLocation, logonInfo, errorMessage))
+            {
+                string userInfo = logonInfo.ToString();
+                m_userInfo = JsonConvert.DeserializeObject<UserInfo>(userInfo);
+                ApplicationStatus.loginInfo = logonInfo.ToString();
+                ApplicationStatus.deviceNoteTitle = "";
+                ApplicationStatus.deviceNoteValue = "";
+                ApplicationStatus.deviceNote = 0 < m_userInfo.deviceNoteTitle.ToString().Length;
+                if (ApplicationStatus.deviceNote)
+                {
+                    ApplicationStatus.deviceNoteTitle = m_userInfo.deviceNoteTitle;
+                    ApplicationStatus.deviceNoteValue = m_userInfo.deviceNoteValue;
+                }
+
+                //状態が申請可の場合は申請する
+                if (m_userInfo.state.ToString().Equals("approved"))
+                {
+                    if (!connection.NoUIStartApplyConnectionAsync(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), ApplicationStatus.userID, passwd, ApplicationStatus.strageLocation, "", "", ApplicationStatus.deviceNoteValue, ApplicationStatus.urlSchemeThumbprint, logonInfo, errorMessage))
+                    {
+                        Logger.AddLog(0, "NoUIMode Error : " + errorMessage.ToString());
+                        System.Windows.Application.Current.Shutdown();
+                        return;
+                    }
+                }
+            }
+            else
+            {
+                Logger.AddLog(0, "NoUIMode Error : " + errorMessage.ToString());
+                System.Windows.Application.Current.Shutdown();
+            }
+        }
+
+        /// <summary>
+        /// 招待メール認証
+        /// </summary>
+        private void InvitationConnect()
+        {
+            Connection connection = new Connection();
+            StringBuilder errorMessage = connection.GetStringLength("errorMessage");
+            StringBuilder logonInfo = connection.GetStringLength("logonInfo");
+
+            bool ret = connection.NoUIStartAcceptInvitation(
+                ApplicationStatus.loginInfo,
+                ApplicationStatus.invitationCode,
+                logonInfo,
+                errorMessage);
+            var acceptInvitationInfo = JsonConvert.DeserializeObject<AcceptInvitationInfo>(logonInfo.ToString());
+            if (ret)
+            {
+                ApplicationStatus.deviceNoteTitle = "";
+                ApplicationStatus.deviceNoteValue = "";
+                ApplicationStatus.deviceNote = 0 < acceptInvitationInfo.deviceNoteTitle.ToString().Length;
+                if (ApplicationStatus.deviceNote)
+                {
+                    ApplicationStatus.deviceNoteTitle = acceptInvitationInfo.deviceNoteTitle;
+                    ApplicationStatus.deviceNoteValue = acceptInvitationInfo.deviceNoteValue;
+                }
+            }
+            else
+            {
+                Logger.AddLog(0, "NoUIMode Error : " + errorMessage.ToString());
+                System.Windows.Application.Current.Shutdown();
+            }
+        }
+
+        /// <summary>
+        /// 使用申請処理
+        /// </summary>
+        private void UsageProcedureStart()
+        {
+            Connection connection = new Connection();
+            StringBuilder errorMessage = connection.GetStringLength("errorMessage");
+
+            string host = ApplicationStatus.host;
+            string userID = ApplicationStatus.userID;
+            bool strageLocation = ApplicationStatus.strageLocation;
+
+            RequestInfo reqInfo = new RequestInfo();
+            RequestManager rm = RequestManager.Instance();
+            reqInfo = rm.GetRequestInfo(host, userID, strageLocation);
+
+            IntPtr ptr = Marshal.SecureStringToGlobalAllocUnicode(ApplicationStatus.password);
+            string passwd = Marshal.PtrToStringUni(ptr);
+
+            if (!connection.NoUIStartProcedurePlusAsync(reqInfo, passwd, errorMessage))
+            {
+                Logger.AddLog(0, "NoUIMode Error : " + errorMessage.ToString());
+                System.Windows.Application.Current.Shutdown();
+            }
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Linq;
+using System.Windows;
+
+namespace keymanagerV2win_ver2.Modules
+{
+    /// <summary>
+    /// ウィンドウの管理
+    /// </summary>
+    public static class WindowManager
+    {
+        /// <summary>
+        /// ウィンドウ表示
+        /// </summary>
+        public static void ShowOrActivate<ConfigWindow>() where ConfigWindow : Window, new()
+        {
+            var window = Application.Current.Windows.OfType<ConfigWindow>().FirstOrDefault();
+            if (null == window)
+            {
+                window = new ConfigWindow();
+                window.Show();
+            }
+            else
+            {
+                window.Activate();
+            }
+        }
+    }
+}

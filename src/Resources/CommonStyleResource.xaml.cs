@@ -1,0 +1,13 @@
+using System.Windows;
+using System.Windows.Media.Animation;
+using System.Windows.Controls;
+
+namespace keymanagerV2win_ver2.Resources
+{ 
+    public partial class CommonStyleResource : ResourceDictionary
+    {
+
+    }
+
+
+}

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 
-namespace keymanagerV2win_ver2.Resources
+namespace keymanagerV2win_ver2.ResourceDictionaries
 {
     /// <summary>
     /// 遷移コンバータクラス

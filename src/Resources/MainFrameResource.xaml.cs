@@ -6,7 +6,7 @@ using System.Windows.Media.Animation;
 using keymanagerV2win_ver2.Modules;
 using keymanagerV2win_ver2.Views;
 
-namespace keymanagerV2win_ver2.Resources
+namespace keymanagerV2win_ver2.ResourceDictionaries
 {
     /// <summary>
     /// MainFrameResourceのイベントハンドラ定義用のpartialクラス

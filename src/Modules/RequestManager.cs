@@ -1,0 +1,6 @@
+namespace keymanagerV2win_ver2.Modules
+{
+    public class RequestManager
+    {
+    }
+}

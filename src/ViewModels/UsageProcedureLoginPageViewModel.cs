@@ -1,0 +1,8 @@
+using keymanagerV2win_ver2.Modules;
+
+namespace keymanagerV2win_ver2.ViewModels
+{
+    public class UsageProcedureLoginPageViewModel : ViewModelBase
+    {
+    }
+}

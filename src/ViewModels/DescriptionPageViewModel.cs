@@ -245,9 +245,9 @@ namespace keymanagerV2win_ver2.ViewModels
                 //表示のため空白を保存
                 ApplicationStatus.deviceNoteValue = _description;
 
-                //最終ページに切り替え
+                //確認ページに切り替え
                 LeftPaneTransition leftPaneTransition = new LeftPaneTransition();
-                leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.nextConfirmation, TransitionEventNextScreen, (int)PageProgressImageChoice.circleStatusBarApplyConfirmation);
+                leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.nextConfirmation, TransitionEventNextScreen, (int)PageProgressImageChoice.circleStatusBarInputUserIDPassword);
             }
         }
 

@@ -107,6 +107,26 @@ namespace keymanagerV2win_ver2.ViewModels
             // 接続先サーバ設定を読み込む
             Connection cn = new Connection();
             CustomConfig customConfig = cn.GetCustomConfig();
+            SetHostPort(customConfig);
+            // strageLocation is true only when IsUsingUserStrage is exactly an empty string. Any
+            // other value makes it false.
+            ApplicationStatus.strageLocation = customConfig.IsUsingUserStrage.Equals("");
+
+            // 次ページViewModelへ
+            _contentControl.MainContentActiveView = new ApplicationPageDockPanelViewModel();
+            // The wizard always starts from the Page1 view, whatever index was left over.
+            _contentControl.ApplicationContentActiveView = ApplicationPageIndex.contentViews[(int)EnumPageNumber.Page1];
+
+            // 背景画像切り替えのアニメーションのを起動する
+            BackGroundTransition backGroundAnimation = new BackGroundTransition();
+            backGroundAnimation.BackGroundNextTransition();
+        }
+
+        /// <summary>
+        /// 接続先サーバ設定（"name[:port]"）からホストとポートを設定します
+        /// </summary>
+        internal static void SetHostPort(CustomConfig customConfig)
+        {
             // For example, "srv:8443" gives host "srv" and port "8443", while "srv" alone keeps
             // port 443. An empty host part leaves the host as an empty string.
             var arrHost = customConfig.Host.Split(':');
@@ -122,18 +142,6 @@ namespace keymanagerV2win_ver2.ViewModels
             {
                 ApplicationStatus.port = "443";
             }
-            // strageLocation is true only when IsUsingUserStrage is exactly an empty string. Any
-            // other value makes it false.
-            ApplicationStatus.strageLocation = customConfig.IsUsingUserStrage.Equals("");
-
-            // 次ページViewModelへ
-            _contentControl.MainContentActiveView = new ApplicationPageDockPanelViewModel();
-            // The wizard always starts from the Page1 view, whatever index was left over.
-            _contentControl.ApplicationContentActiveView = ApplicationPageIndex.contentViews[(int)EnumPageNumber.Page1];
-
-            // 背景画像切り替えのアニメーションのを起動する
-            BackGroundTransition backGroundAnimation = new BackGroundTransition();
-            backGroundAnimation.BackGroundNextTransition();
         }
 
         private void CertificatesButtonCommand()

@@ -1,3 +1,6 @@
+using keymanagerV2win_ver2.Modules;
+using keymanagerV2win_ver2.ViewModels;
+using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -11,6 +14,14 @@ namespace keymanagerV2win_ver2.Views
         public LibraryWindow()
         {
             InitializeComponent();
+            StringBuilder version = new Connection().GetStringLength("version");
+            ConfigWindowViewModel.getVersion(version);
+            DataContext = new ProductInfo { Version = version.ToString() };
+        }
+
+        private void OKButton_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
         }
     }
 }

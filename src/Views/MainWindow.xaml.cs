@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using keymanagerV2win_ver2.Modules;
 
 namespace keymanagerV2win_ver2.Views
 {
@@ -11,6 +12,14 @@ namespace keymanagerV2win_ver2.Views
         public MainWindow()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// 設定ボタン押下時に設定画面を表示する
+        /// </summary>
+        private void ConfigButton_Click(object sender, RoutedEventArgs e)
+        {
+            WindowManager.ShowOrActivate<ConfigWindow>();
         }
     }
 }

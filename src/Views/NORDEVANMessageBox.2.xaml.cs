@@ -15,8 +15,8 @@ namespace keymanagerV2win_ver2.Views
     public partial class NORDEVANMessageBox : Window
     {
         /// <summary>
-        /// Binding source for the dialog; the XAML shown binds only message, the other values are
-        /// kept for the data context.
+        /// Binding source for the dialog; the XAML binds title, TitleVisibility, message and
+        /// buttonType.
         /// </summary>
         private class BindingData : NotifyHelper
         {

@@ -14,7 +14,7 @@ namespace keymanagerV2win_ver2.ViewModels
     public class InvitationPageViewModel : ViewModelBase
     {
         //二重クリック防止用
-        private bool _isProcessing;
+        protected bool _isProcessing;
 
         //招待コード
         private string _invitationCode;
@@ -58,7 +58,7 @@ namespace keymanagerV2win_ver2.ViewModels
         }
 
         //画面操作
-        ShowContentControl _contentControl = ShowContentControl.GetInstance();
+        protected ShowContentControl _contentControl = ShowContentControl.GetInstance();
 
         //コンストラクタ
         public InvitationPageViewModel()
@@ -114,7 +114,14 @@ namespace keymanagerV2win_ver2.ViewModels
                 ApplicationStatus.deviceNoteTitle = info.deviceNoteTitle;
                 ApplicationStatus.deviceNoteValue = info.deviceNoteValue;
             }
+            NextScreen();
+        }
 
+        /// <summary>
+        /// 招待コード認証後の画面遷移（申請手順のリストを組み直す）
+        /// </summary>
+        protected virtual void NextScreen()
+        {
             var module = new PageSwitchingOperation();
             //現場NOTEありの場合
             if (ApplicationStatus.deviceNote)
@@ -143,7 +150,7 @@ namespace keymanagerV2win_ver2.ViewModels
         }
 
         //ページ切り替え
-        private void TransitionEventNextScreen(object e, EventArgs _)
+        protected void TransitionEventNextScreen(object e, EventArgs _)
         {
             ApplicationPageIndex.pageIndex += 1;
             _contentControl.ApplicationContentActiveView = ApplicationPageIndex.contentViews[ApplicationPageIndex.pageIndex];
@@ -157,7 +164,15 @@ namespace keymanagerV2win_ver2.ViewModels
             _isProcessing = true;
             Logger.AddButtonClickLog(Resources.logOperationPageInvitation, "InvitationPageBackButton");
             Logger.AddScreenTransitionLog(Resources.logOperationPageInvitation, Resources.logOperationPageInputUserIDPassword);
+            BackScreen();
+            _isProcessing = false;
+        }
 
+        /// <summary>
+        /// 戻るボタン押下時の画面遷移
+        /// </summary>
+        protected virtual void BackScreen()
+        {
             //内部ページカウンタを戻す
             ApplicationPageIndex.pageIndex -= 1;
             LeftPaneTransition leftPaneTransition = new LeftPaneTransition();
@@ -165,7 +180,6 @@ namespace keymanagerV2win_ver2.ViewModels
 
             //認証ページに切り替え
             _contentControl.ApplicationContentActiveView = ApplicationPageIndex.contentViews[ApplicationPageIndex.pageIndex];
-            _isProcessing = false;
         }
 
         //ロード時 初回起動

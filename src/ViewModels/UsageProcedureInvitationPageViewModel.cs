@@ -1,120 +1,17 @@
-using System;
-using System.Text;
 using keymanagerV2win_ver2.Modules;
 using keymanagerV2win_ver2.Properties;
-using Newtonsoft.Json;
-using Reactive.Bindings;
 
 namespace keymanagerV2win_ver2.ViewModels
 {
     /// <summary>
-    /// Invitation code step of the activation. Next accepts the invitation, then goes on to the
-    /// device note page when the service asks for one, or else to the start page.
+    /// Invitation code step of the activation. It accepts the code as the invitation page does,
+    /// then goes on to the device note page when the service asks for one, or else to the start
+    /// page.
     /// </summary>
-    public class UsageProcedureInvitationPageViewModel : ViewModelBase
+    public class UsageProcedureInvitationPageViewModel : InvitationPageViewModel
     {
-        //二重クリック防止用
-        private bool _isProcessing;
-
-        //招待コード
-        private string _invitationCode;
-
-        //前に戻るボタン
-        public DelegateCommand InvitationPageGoBackCommand { get; set; }
-
-        //次ページ遷移コマンド
-        public DelegateCommand InvitationPageNextCommand { get; }
-
-        //画面初回起動
-        public DelegateCommand LoadedCommand { get; set; }
-
-        public ReactiveProperty<bool> IsNextButtonEnabled { get; set; }
-
-        public string InvitationCode
+        protected override void NextScreen()
         {
-            get
-            {
-                return _invitationCode = ApplicationStatus.invitationCode;
-            }
-            set
-            {
-                if (_isProcessing) return;
-
-                if (_invitationCode != value)
-                {
-                    _invitationCode = value;
-                    ApplicationStatus.invitationCode = value;
-                    if (!string.IsNullOrEmpty(_invitationCode))
-                    {
-                        IsNextButtonEnabled.Value = true;
-                    }
-                    else
-                    {
-                        IsNextButtonEnabled.Value = false;
-                    }
-                    OnPropertyChanged(nameof(InvitationCode));
-                }
-            }
-        }
-
-        //画面操作
-        ShowContentControl _contentControl = ShowContentControl.GetInstance();
-
-        //コンストラクタ
-        public UsageProcedureInvitationPageViewModel()
-        {
-            InvitationPageNextCommand = new DelegateCommand(InvitationPageNextButtonDelegate);
-            InvitationPageGoBackCommand = new DelegateCommand(InvitationPageBackCommandDelegate);
-            LoadedCommand = new DelegateCommand(LoadedDelegate);
-            IsNextButtonEnabled = new ReactiveProperty<bool>();
-            IsNextButtonEnabled.Value = !string.IsNullOrEmpty(ApplicationStatus.invitationCode);
-            _isProcessing = false;
-        }
-
-        //ロード時
-        private void LoadControll()
-        {
-            LeftPaneTransition leftPaneTransition = new LeftPaneTransition();
-            leftPaneTransition.ApplicationShowPageProgressImageChange(1, false);
-        }
-
-        //Nextボタン
-        private async void InvitationPageNextButtonDelegate()
-        {
-            if (_isProcessing) return;
-            _isProcessing = true;
-
-            Logger.AddButtonClickLog(Resources.logOperationPageInvitation, "UsageProcedureInvitationPageNextButton");
-
-            var indicator = new IndicatorModule();
-            indicator.showIndicator();
-
-            var connection = new Connection();
-            StringBuilder message = connection.GetStringLength("errorMessage");
-            StringBuilder status = connection.GetStringLength("logonInfo");
-
-            //招待コード認証
-            bool accepted = await connection.StartAcceptInvitation(ApplicationStatus.loginInfo, ApplicationStatus.invitationCode, status, message);
-
-            indicator.hideIndicator();
-
-            if (!accepted)
-            {
-                NORDEVANMessageBoxModule.ErrorMessageBoxShow(message.ToString());
-                _isProcessing = false;
-                return;
-            }
-
-            AcceptInvitationInfo info = JsonConvert.DeserializeObject<AcceptInvitationInfo>(status.ToString());
-            ApplicationStatus.deviceNoteTitle = "";
-            ApplicationStatus.deviceNoteValue = "";
-            ApplicationStatus.deviceNote = 0 < info.deviceNoteTitle.ToString().Length;
-            if (ApplicationStatus.deviceNote)
-            {
-                ApplicationStatus.deviceNoteTitle = info.deviceNoteTitle;
-                ApplicationStatus.deviceNoteValue = info.deviceNoteValue;
-            }
-
             //現場NOTEありの場合
             if (ApplicationStatus.deviceNote)
             {
@@ -132,31 +29,10 @@ namespace keymanagerV2win_ver2.ViewModels
             }
         }
 
-        //ページ切り替え
-        private void TransitionEventNextScreen(object e, EventArgs _)
+        protected override void BackScreen()
         {
-            ApplicationPageIndex.pageIndex += 1;
-            _contentControl.ApplicationContentActiveView = ApplicationPageIndex.contentViews[ApplicationPageIndex.pageIndex];
-            _isProcessing = false;
-        }
-
-        //戻るボタン
-        private void InvitationPageBackCommandDelegate()
-        {
-            if (_isProcessing) return;
-            _isProcessing = true;
-            Logger.AddButtonClickLog(Resources.logOperationPageInvitation, "UsageProcedureInvitationPageBackButton");
-            Logger.AddScreenTransitionLog(Resources.logOperationPageInvitation, Resources.logOperationPageInputUserIDPassword);
-
             //認証ページ（pageIndexのページ）に切り替え
             _contentControl.ApplicationContentActiveView = ApplicationPageIndex.contentViews[ApplicationPageIndex.pageIndex];
-            _isProcessing = false;
-        }
-
-        //ロード時 初回起動
-        private void LoadedDelegate()
-        {
-            LoadControll();
         }
     }
 }

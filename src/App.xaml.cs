@@ -36,7 +36,7 @@ namespace keymanagerV2win_ver2
                 new MainWindow().Show();
 
                 // 有効期限切れの通知対象の証明書があれば、最初の1件の再申請を始める
-                CertificateInfo certificateInfo = CertificateManager.Instance().CertificateItems().FirstOrDefault(item => item.IsShowNotifyCertExpired);
+                CertificateInfo certificateInfo = CertificateManager.Instance().CertificateItems().FirstOrDefault(item => item.IsShowNotifyCertExpired && !item.InRequestList);
                 if (certificateInfo != null)
                 {
                     mainMenu.ApplicationStatusInit();

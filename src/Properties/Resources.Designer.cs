@@ -19,7 +19,7 @@ namespace keymanagerV2win_ver2.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Build.Tasks.StronglyTypedResourceBuilder", "15.1.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Resources {
+    public class Resources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -33,7 +33,7 @@ namespace keymanagerV2win_ver2.Properties {
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceManager {
+        public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("keymanagerV2win_ver2.Properties.Resources", typeof(Resources).Assembly);
@@ -48,7 +48,7 @@ namespace keymanagerV2win_ver2.Properties {
         ///   resource lookups using this strongly typed resource class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
+        public static global::System.Globalization.CultureInfo Culture {
             get {
                 return resourceCulture;
             }
@@ -60,7 +60,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Certificate activation.
         /// </summary>
-        internal static string Activation {
+        public static string Activation {
             get {
                 return ResourceManager.GetString("Activation", resourceCulture);
             }
@@ -69,7 +69,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Activation request.
         /// </summary>
-        internal static string ActivationRequestTitle {
+        public static string ActivationRequestTitle {
             get {
                 return ResourceManager.GetString("ActivationRequestTitle", resourceCulture);
             }
@@ -78,7 +78,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Activation result.
         /// </summary>
-        internal static string ActivationResult {
+        public static string ActivationResult {
             get {
                 return ResourceManager.GetString("ActivationResult", resourceCulture);
             }
@@ -87,7 +87,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Beginning the procedure....
         /// </summary>
-        internal static string appBeginningProcedures {
+        public static string appBeginningProcedures {
             get {
                 return ResourceManager.GetString("appBeginningProcedures", resourceCulture);
             }
@@ -96,7 +96,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Invitation code.
         /// </summary>
-        internal static string appInputInvitationCode {
+        public static string appInputInvitationCode {
             get {
                 return ResourceManager.GetString("appInputInvitationCode", resourceCulture);
             }
@@ -105,7 +105,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Notification mail address.
         /// </summary>
-        internal static string appSetNotificationMailAddress {
+        public static string appSetNotificationMailAddress {
             get {
                 return ResourceManager.GetString("appSetNotificationMailAddress", resourceCulture);
             }
@@ -114,7 +114,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Close.
         /// </summary>
-        internal static string btnClose {
+        public static string btnClose {
             get {
                 return ResourceManager.GetString("btnClose", resourceCulture);
             }
@@ -123,7 +123,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Rejected.
         /// </summary>
-        internal static string btnRejected {
+        public static string btnRejected {
             get {
                 return ResourceManager.GetString("btnRejected", resourceCulture);
             }
@@ -132,7 +132,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Top.
         /// </summary>
-        internal static string btnTop {
+        public static string btnTop {
             get {
                 return ResourceManager.GetString("btnTop", resourceCulture);
             }
@@ -141,7 +141,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Waiting for approval.
         /// </summary>
-        internal static string btnWaitingApproval {
+        public static string btnWaitingApproval {
             get {
                 return ResourceManager.GetString("btnWaitingApproval", resourceCulture);
             }
@@ -150,7 +150,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Withdrawn.
         /// </summary>
-        internal static string btnWithdraw {
+        public static string btnWithdraw {
             get {
                 return ResourceManager.GetString("btnWithdraw", resourceCulture);
             }
@@ -159,7 +159,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Caution.
         /// </summary>
-        internal static string caution {
+        public static string caution {
             get {
                 return ResourceManager.GetString("caution", resourceCulture);
             }
@@ -168,7 +168,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Certificate update.
         /// </summary>
-        internal static string CertificateUpdate {
+        public static string CertificateUpdate {
             get {
                 return ResourceManager.GetString("CertificateUpdate", resourceCulture);
             }
@@ -177,7 +177,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Computer.
         /// </summary>
-        internal static string commonComputer {
+        public static string commonComputer {
             get {
                 return ResourceManager.GetString("commonComputer", resourceCulture);
             }
@@ -186,7 +186,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to User.
         /// </summary>
-        internal static string commonUser {
+        public static string commonUser {
             get {
                 return ResourceManager.GetString("commonUser", resourceCulture);
             }
@@ -195,7 +195,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Confirm certificate update.
         /// </summary>
-        internal static string ConfirmUpdateCertificate {
+        public static string ConfirmUpdateCertificate {
             get {
                 return ResourceManager.GetString("ConfirmUpdateCertificate", resourceCulture);
             }
@@ -204,7 +204,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Your request has been rejected..
         /// </summary>
-        internal static string currentlyPendingRejected {
+        public static string currentlyPendingRejected {
             get {
                 return ResourceManager.GetString("currentlyPendingRejected", resourceCulture);
             }
@@ -213,7 +213,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Failed to get the CA certificate..
         /// </summary>
-        internal static string failedGetCACertificate {
+        public static string failedGetCACertificate {
             get {
                 return ResourceManager.GetString("failedGetCACertificate", resourceCulture);
             }
@@ -222,7 +222,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Failure.
         /// </summary>
-        internal static string failure {
+        public static string failure {
             get {
                 return ResourceManager.GetString("failure", resourceCulture);
             }
@@ -231,7 +231,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Host name and port.
         /// </summary>
-        internal static string HostPortTitle {
+        public static string HostPortTitle {
             get {
                 return ResourceManager.GetString("HostPortTitle", resourceCulture);
             }
@@ -240,7 +240,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to The server certificate of %host_name% is not trusted. Do you want to continue?.
         /// </summary>
-        internal static string HTTPSwarning {
+        public static string HTTPSwarning {
             get {
                 return ResourceManager.GetString("HTTPSwarning", resourceCulture);
             }
@@ -249,7 +249,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to User ID and password.
         /// </summary>
-        internal static string IdentificationTitle {
+        public static string IdentificationTitle {
             get {
                 return ResourceManager.GetString("IdentificationTitle", resourceCulture);
             }
@@ -258,7 +258,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Certificate store.
         /// </summary>
-        internal static string leftCertificateStrageLocation {
+        public static string leftCertificateStrageLocation {
             get {
                 return ResourceManager.GetString("leftCertificateStrageLocation", resourceCulture);
             }
@@ -267,7 +267,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Confirmation.
         /// </summary>
-        internal static string leftConfirmContent {
+        public static string leftConfirmContent {
             get {
                 return ResourceManager.GetString("leftConfirmContent", resourceCulture);
             }
@@ -276,7 +276,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Device note.
         /// </summary>
-        internal static string leftDeviceNote {
+        public static string leftDeviceNote {
             get {
                 return ResourceManager.GetString("leftDeviceNote", resourceCulture);
             }
@@ -285,7 +285,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Reason for the request.
         /// </summary>
-        internal static string leftReasonApply {
+        public static string leftReasonApply {
             get {
                 return ResourceManager.GetString("leftReasonApply", resourceCulture);
             }
@@ -294,7 +294,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Click.
         /// </summary>
-        internal static string logOperationButtonClick {
+        public static string logOperationButtonClick {
             get {
                 return ResourceManager.GetString("logOperationButtonClick", resourceCulture);
             }
@@ -303,7 +303,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Certificate list.
         /// </summary>
-        internal static string logOperationPageApplyCertList {
+        public static string logOperationPageApplyCertList {
             get {
                 return ResourceManager.GetString("logOperationPageApplyCertList", resourceCulture);
             }
@@ -312,7 +312,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Application complete.
         /// </summary>
-        internal static string logOperationPageApplyComplete {
+        public static string logOperationPageApplyComplete {
             get {
                 return ResourceManager.GetString("logOperationPageApplyComplete", resourceCulture);
             }
@@ -321,7 +321,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Confirmation.
         /// </summary>
-        internal static string logOperationPageConfirm {
+        public static string logOperationPageConfirm {
             get {
                 return ResourceManager.GetString("logOperationPageConfirm", resourceCulture);
             }
@@ -330,7 +330,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Device note.
         /// </summary>
-        internal static string logOperationPageDeviceNote {
+        public static string logOperationPageDeviceNote {
             get {
                 return ResourceManager.GetString("logOperationPageDeviceNote", resourceCulture);
             }
@@ -339,7 +339,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Host input.
         /// </summary>
-        internal static string logOperationPageInputHost {
+        public static string logOperationPageInputHost {
             get {
                 return ResourceManager.GetString("logOperationPageInputHost", resourceCulture);
             }
@@ -348,7 +348,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Mail address input.
         /// </summary>
-        internal static string logOperationPageInputMail {
+        public static string logOperationPageInputMail {
             get {
                 return ResourceManager.GetString("logOperationPageInputMail", resourceCulture);
             }
@@ -357,7 +357,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Reason input.
         /// </summary>
-        internal static string logOperationPageInputReason {
+        public static string logOperationPageInputReason {
             get {
                 return ResourceManager.GetString("logOperationPageInputReason", resourceCulture);
             }
@@ -366,7 +366,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to User ID and password input.
         /// </summary>
-        internal static string logOperationPageInputUserIDPassword {
+        public static string logOperationPageInputUserIDPassword {
             get {
                 return ResourceManager.GetString("logOperationPageInputUserIDPassword", resourceCulture);
             }
@@ -375,7 +375,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Invitation code input.
         /// </summary>
-        internal static string logOperationPageInvitation {
+        public static string logOperationPageInvitation {
             get {
                 return ResourceManager.GetString("logOperationPageInvitation", resourceCulture);
             }
@@ -384,7 +384,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Expiry re-application.
         /// </summary>
-        internal static string logOperationPageNotificationReApply {
+        public static string logOperationPageNotificationReApply {
             get {
                 return ResourceManager.GetString("logOperationPageNotificationReApply", resourceCulture);
             }
@@ -393,7 +393,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Activation.
         /// </summary>
-        internal static string logOperationPageProcedure {
+        public static string logOperationPageProcedure {
             get {
                 return ResourceManager.GetString("logOperationPageProcedure", resourceCulture);
             }
@@ -402,7 +402,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Store selection.
         /// </summary>
-        internal static string logOperationPageStrageSelect {
+        public static string logOperationPageStrageSelect {
             get {
                 return ResourceManager.GetString("logOperationPageStrageSelect", resourceCulture);
             }
@@ -411,7 +411,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Top.
         /// </summary>
-        internal static string logOperationPageTop {
+        public static string logOperationPageTop {
             get {
                 return ResourceManager.GetString("logOperationPageTop", resourceCulture);
             }
@@ -420,7 +420,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to [Screen] {0} -&gt; {1}.
         /// </summary>
-        internal static string logScreenTransitionFormat {
+        public static string logScreenTransitionFormat {
             get {
                 return ResourceManager.GetString("logScreenTransitionFormat", resourceCulture);
             }
@@ -429,7 +429,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to [UI] {0} {1} {2}.
         /// </summary>
-        internal static string logUIFormat {
+        public static string logUIFormat {
             get {
                 return ResourceManager.GetString("logUIFormat", resourceCulture);
             }
@@ -438,7 +438,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to privacy policy.
         /// </summary>
-        internal static string privacyPolicy {
+        public static string privacyPolicy {
             get {
                 return ResourceManager.GetString("privacyPolicy", resourceCulture);
             }
@@ -447,7 +447,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to A diagnostic report of this computer will be written. Please read the _ before you send it..
         /// </summary>
-        internal static string privacyPolicyMessage {
+        public static string privacyPolicyMessage {
             get {
                 return ResourceManager.GetString("privacyPolicyMessage", resourceCulture);
             }
@@ -456,7 +456,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to https://localhost/privacy-policy.
         /// </summary>
-        internal static string privacyPolicyUrl {
+        public static string privacyPolicyUrl {
             get {
                 return ResourceManager.GetString("privacyPolicyUrl", resourceCulture);
             }
@@ -465,7 +465,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Re-application.
         /// </summary>
-        internal static string reApplyTitle {
+        public static string reApplyTitle {
             get {
                 return ResourceManager.GetString("reApplyTitle", resourceCulture);
             }
@@ -474,7 +474,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Result.
         /// </summary>
-        internal static string ResultTitle {
+        public static string ResultTitle {
             get {
                 return ResourceManager.GetString("ResultTitle", resourceCulture);
             }
@@ -483,7 +483,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to New certificate.
         /// </summary>
-        internal static string TopNewCertificate {
+        public static string TopNewCertificate {
             get {
                 return ResourceManager.GetString("TopNewCertificate", resourceCulture);
             }
@@ -492,7 +492,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Your request has not been approved yet. Please wait for the administrator&apos;s approval..
         /// </summary>
-        internal static string UnApprovedDescription {
+        public static string UnApprovedDescription {
             get {
                 return ResourceManager.GetString("UnApprovedDescription", resourceCulture);
             }
@@ -501,7 +501,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Applying for the certificate....
         /// </summary>
-        internal static string URLSchemeActivateApplying {
+        public static string URLSchemeActivateApplying {
             get {
                 return ResourceManager.GetString("URLSchemeActivateApplying", resourceCulture);
             }
@@ -510,7 +510,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to The certificate has been activated..
         /// </summary>
-        internal static string URLSchemeActivateComplete {
+        public static string URLSchemeActivateComplete {
             get {
                 return ResourceManager.GetString("URLSchemeActivateComplete", resourceCulture);
             }
@@ -519,7 +519,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Connecting to the server....
         /// </summary>
-        internal static string URLSchemeActivateServerConnect {
+        public static string URLSchemeActivateServerConnect {
             get {
                 return ResourceManager.GetString("URLSchemeActivateServerConnect", resourceCulture);
             }
@@ -528,7 +528,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Verifying the user....
         /// </summary>
-        internal static string URLSchemeActivateUserVerify {
+        public static string URLSchemeActivateUserVerify {
             get {
                 return ResourceManager.GetString("URLSchemeActivateUserVerify", resourceCulture);
             }
@@ -537,7 +537,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to The link has no %parameterTitle% parameter..
         /// </summary>
-        internal static string URLschemeMissingParameter {
+        public static string URLschemeMissingParameter {
             get {
                 return ResourceManager.GetString("URLschemeMissingParameter", resourceCulture);
             }
@@ -546,7 +546,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to No certificate with serial number %serialNumberValue% exists..
         /// </summary>
-        internal static string URLschemeNotExistSerialNumberValue {
+        public static string URLschemeNotExistSerialNumberValue {
             get {
                 return ResourceManager.GetString("URLschemeNotExistSerialNumberValue", resourceCulture);
             }
@@ -555,7 +555,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to The link holds an unknown command: %command%.
         /// </summary>
-        internal static string URLschemeUnknownCommand {
+        public static string URLschemeUnknownCommand {
             get {
                 return ResourceManager.GetString("URLschemeUnknownCommand", resourceCulture);
             }
@@ -564,7 +564,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Withdrawal result.
         /// </summary>
-        internal static string WithdrawalResultTitle {
+        public static string WithdrawalResultTitle {
             get {
                 return ResourceManager.GetString("WithdrawalResultTitle", resourceCulture);
             }
@@ -573,7 +573,7 @@ namespace keymanagerV2win_ver2.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Certificate withdrawal.
         /// </summary>
-        internal static string WithdrawalTitle {
+        public static string WithdrawalTitle {
             get {
                 return ResourceManager.GetString("WithdrawalTitle", resourceCulture);
             }

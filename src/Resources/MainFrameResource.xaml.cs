@@ -28,9 +28,7 @@ namespace keymanagerV2win_ver2.ResourceDictionaries
 
             var storyboard = (Storyboard)((DataTemplate)this["PrevSlideTransition"]).Resources["PrevSlideStoryboard"];
             storyboard.Completed += Storyboard_Completed;
-            var clock = storyboard.CreateClock();
-            // Storyboard_Started is attached to a clock created from the Prev storyboard.
-            clock.CurrentStateInvalidated += Storyboard_Started;
+            storyboard.CurrentStateInvalidated += Storyboard_Started;
         }
         /// <summary>
         /// App.Windows.MainWindowにあるMainFrame.MainThemeの背景画像・

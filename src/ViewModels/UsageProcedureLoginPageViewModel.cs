@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Text;
@@ -109,24 +110,26 @@ namespace keymanagerV2win_ver2.ViewModels
                 ApplicationStatus.deviceNoteValue = userInfo.deviceNoteValue;
             }
 
-            // The invitation and unapproved pages are not in the page list; pageIndex stays on
-            // this page, so the start page still follows it.
-            if (userInfo.serviceMode.ToString().Equals(epsapInfoValue.invitation))
-            {
-                Logger.AddScreenTransitionLog(Resources.logOperationPageInputUserIDPassword, Resources.logOperationPageInvitation);
-                _contentControl.ApplicationContentActiveView = new UsageProcedureInvitationPageViewModel();
-                _isProcessing = false;
-            }
-            else if (userInfo.state.ToString().Equals(State.Approved))
+            // The state decides first, as in the link flow. The invitation and unapproved pages
+            // are not in the page list; pageIndex stays on this page, so the start page still
+            // follows it.
+            if (userInfo.state.ToString().Equals(State.Approved))
             {
                 Logger.AddScreenTransitionLog(Resources.logOperationPageInputUserIDPassword, Resources.logOperationPageProcedure);
                 LeftPaneTransition leftPaneTransition = new LeftPaneTransition();
                 leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.next, TransitionEventNextScreen);
             }
+            else if (userInfo.serviceMode.ToString().Equals(epsapInfoValue.invitation))
+            {
+                Logger.AddScreenTransitionLog(Resources.logOperationPageInputUserIDPassword, Resources.logOperationPageInvitation);
+                _contentControl.ApplicationContentActiveView = new UsageProcedureInvitationPageViewModel();
+                _isProcessing = false;
+            }
             else
             {
-                // The page shows the newest state of the request.
-                ApplicationStatus.applyingRequestInfo = RequestManager.Instance().GetRequestInfo(ApplicationStatus.host, ApplicationStatus.userID, ApplicationStatus.strageLocation);
+                // The page shows the chosen request as it stands now.
+                string requestID = ApplicationStatus.applyingRequestInfo.Requestid;
+                ApplicationStatus.applyingRequestInfo = RequestManager.Instance().RequestItems().FirstOrDefault(request => request.Requestid == requestID);
                 Logger.AddScreenTransitionLog(Resources.logOperationPageInputUserIDPassword, "UnApprovedPage");
                 _contentControl.ApplicationContentActiveView = new UnApprovedPageViewModel();
                 _isProcessing = false;

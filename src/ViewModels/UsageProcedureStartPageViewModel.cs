@@ -72,6 +72,11 @@ namespace keymanagerV2win_ver2.ViewModels
             if (!isSuccess)
             {
                 NORDEVANMessageBoxModule.ErrorMessageBoxShow(message.ToString());
+                // The page has no Back: the request stays in the certificate list, to be tried
+                // again from there.
+                Logger.AddScreenTransitionLog(Resources.logOperationPageProcedure, Resources.logOperationPageApplyCertList);
+                _contentControl.MainContentActiveView = new CertificatesPageViewModel();
+                new BackGroundTransition().BackGroundPrevTransition();
                 _isProcessing = false;
                 return;
             }

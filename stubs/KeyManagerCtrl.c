@@ -2,17 +2,19 @@
  * KeyManagerCtrl.c - stand-in for the native library KeyManagerCtrl.dll, which cannot be had here.
  *
  * It plays the issuing service and the device (certificate store) in plain form, so that the
- * program's calls go somewhere: every answer is computed from the inputs, the state kept in memory
- * for the life of the process (trusted CA certificates, requests, installed certificates, settings)
- * and a service file. It exports exactly the functions src/ declares with DllImport, cdecl:
- * C# string -> const char* (UTF-8), StringBuilder -> char*, [MarshalAs(LPWStr)] StringBuilder ->
- * UTF-16 buffer of 16-bit units, bool -> 4-byte int, long -> int64_t, uint -> uint32_t.
+ * program's calls go somewhere: every answer is computed from the inputs, a service file and the
+ * state (trusted CA certificates, requests, installed certificates, settings and notification
+ * defaults, counters), which lives in a state file beside the service file, so that a link's new
+ * process, the silent mode and a restarted program all see the same requests and certificates.
+ * It exports exactly the functions src/ declares with DllImport, cdecl: C# string -> const char*
+ * (UTF-8), StringBuilder -> char*, [MarshalAs(LPWStr)] StringBuilder -> UTF-16 buffer of 16-bit
+ * units, bool -> 4-byte int, long -> int64_t, uint -> uint32_t.
  * No answer is longer than the capacity getStringLength() gives for its buffer.
  *
  * Service file: path from $KEYMANAGERCTRL_CONF, else KeyManagerCtrl.conf in the working
- * directory; read on first use and again whenever $KEYMANAGERCTRL_CONF names another file (all it
- * holds is read anew; requests and installed certificates stay). Plain "key=value" lines (no
- * spaces around '='; lines starting with '#' are comments; values at most 255 bytes):
+ * directory; read on first use and again whenever $KEYMANAGERCTRL_CONF names another file, which
+ * brings that file's own state. Plain "key=value" lines (no spaces around '='; lines starting
+ * with '#' are comments; values at most 255 bytes):
  *   host=localhost              the service's host; only host:port connects
  *   port=443
  *   ca.trusted=no               yes: the service's CA certificate is trusted from the start
@@ -24,17 +26,23 @@
  *   notify.expired=yes          notification defaults (yes|no, yes|no, days)
  *   notify.willExpire=yes
  *   notify.days=30
+ *   cert.days=365               validity of the certificates issued, in days (0 or less: expired)
  *   account=alice               starts an account; the lines below it belong to it
  *   password=secret
  *   mail=alice@example.com
  *   note.title=Device name      device note title ("" = no device note)
- *   code=INVITE1                invitation code
+ *   code=INVITE1                invitation code; accepting it, or a password carrying it
+ *                               ("\t1\t" + code, link modes), approves the account's request
  *   rule=approve                how the service answers a request: approve | hold | reject
- * Absent keys: port 443, ca.trusted no, service.mode application, notify yes/yes/30, rule approve.
+ * Absent keys: port 443, ca.trusted no, service.mode application, notify yes/yes/30, cert.days 365,
+ * rule approve. In invitation mode a withdrawal asks for no password (the program has none then).
+ * State file: the service file's path with ".state" appended, tab-separated lines written after
+ * every change and read again whenever another process has changed it; once written, its CA and
+ * notification settings win over the service file's. Delete it to start afresh.
  * Log lines go to the file named by $KEYMANAGERCTRL_LOG (appended), else to standard error.
  * Signed profiles and the diagnostic report are written to $TMPDIR (else /tmp; %TEMP% on Windows).
  *
- * Build: stubs/build.sh (gcc -shared -fPIC; MinGW for KeyManagerCtrl.dll).
+ * Build: stubs/build.sh (gcc -shared -fPIC; MinGW, with iphlpapi and ws2_32, for KeyManagerCtrl.dll).
  */
 #define __USE_MINGW_ANSI_STDIO 1
 #include <stdarg.h>
@@ -43,7 +51,11 @@
 #include <stdlib.h>
 #include <string.h>
 #include <time.h>
+#include <sys/stat.h>
 #ifdef _WIN32
+#include <winsock2.h>
+#include <ws2tcpip.h>
+#include <iphlpapi.h>
 #include <process.h>
 #define API __declspec(dllexport)
 #define getpid _getpid
@@ -67,7 +79,7 @@ enum { CAP_MSG = 8192, CAP_LOGON = 8192, CAP_STATE = 256, CAP_DETAIL = 8192, CAP
 typedef void (*RemoveSignatureFn)(uint16_t *signedPath, uint16_t *plistPath);
 typedef int (*MessageBoxFn)(uint16_t *json);
 typedef struct { char id[256], pw[256], mail[256], title[256], code[256], rule[16]; } Account;
-typedef struct { char id[16], rid[32], type[16], host[256], user[256], state[16], last[24], note[256]; } Request;
+typedef struct { char id[16], rid[32], type[16], host[256], user[256], state[16], last[24], cert[48], note[256]; } Request;
 typedef struct { char cn[256], id[48], type[16], host[256], user[256]; unsigned long long serial;
                  time_t from, to; int nexp, nwill; long days; } Cert;
 typedef struct { char s[24576]; size_t n; } Buf;
@@ -80,8 +92,10 @@ static Account accounts[MAXA];
 static Request req[MAXR];
 static Cert cert[MAXC];
 static int nacct, nreq, ncert, caTrusted, nexp = 1, nwill = 1, noproxy, samekey;
-static long ndays = 30;
+static long ndays = 30, certDays = 365;
 static unsigned seq;
+static char statePath[1040];
+static struct stat seen;
 
 /* ---- text helpers ---- */
 static void add(Buf *b, const char *fmt, ...)
@@ -192,23 +206,21 @@ static int done(uint16_t *msg) { put16(msg, CAP_MSG, ""); return 1; }
 
 /* ---- the service file and the service ---- */
 static int yes(const char *v) { return !strcmp(v, "yes") || !strcmp(v, "true") || !strcmp(v, "1"); }
-static void load(void)
+static void readConf(const char *path)
 {
-    static char loaded[1024] = "\n";
-    const char *path = getenv("KEYMANAGERCTRL_CONF");
     char line[1024], *v;
     Account *a = NULL;
     FILE *f;
     int i;
-    if (!path || !*path) path = "KeyManagerCtrl.conf";
-    if (!strcmp(loaded, path)) return;
-    CP(loaded, path);
+    snprintf(statePath, sizeof statePath, "%s.state", path);
+    memset(&seen, 0, sizeof seen);
     memset(&conf, 0, sizeof conf);
     strcpy(conf.mode, "application");
     conf.port = 443;
-    nacct = caTrusted = 0;
+    nacct = caTrusted = nreq = ncert = noproxy = samekey = 0;
     nexp = nwill = 1;
     ndays = 30;
+    certDays = 365;
     if (!(f = fopen(path, "r"))) { klog(1, "service file %s not found", path); return; }
     while (fgets(line, sizeof line, f)) {
         line[strcspn(line, "\r\n")] = 0;
@@ -224,6 +236,7 @@ static void load(void)
         else if (!strcmp(line, "notify.expired")) nexp = yes(v);
         else if (!strcmp(line, "notify.willExpire")) nwill = yes(v);
         else if (!strcmp(line, "notify.days")) ndays = strtol(v, NULL, 10);
+        else if (!strcmp(line, "cert.days")) certDays = strtol(v, NULL, 10);
         else if (!strncmp(line, "custom.", 7)) {
             for (i = 0; i < 9 && strcmp(line + 7, ckeys[i]); i++) ;
             if (i < 9) CP(conf.custom[i], v);
@@ -236,6 +249,68 @@ static void load(void)
         else klog(1, "%s: unknown key %s", path, line);
     }
     fclose(f);
+}
+/* splits a line at tabs into at most max fields, the last keeping the rest; their count */
+static int split(char *s, char **f, int max)
+{
+    int n = 0;
+    s[strcspn(s, "\r\n")] = 0;
+    for (f[n++] = s; n < max && (s = strchr(s, '\t')); f[n++] = s) *s++ = 0;
+    return n;
+}
+/* the state file, when it is not as this process last read or wrote it */
+static void readState(void)
+{
+    char line[2048], *f[12];
+    struct stat st;
+    FILE *fp;
+    if (stat(statePath, &st) || (st.st_mtime == seen.st_mtime && st.st_size == seen.st_size) || !(fp = fopen(statePath, "r"))) return;
+    seen = st;
+    nreq = ncert = 0;
+    while (fgets(line, sizeof line, fp)) {
+        int n = split(line, f, 12);
+        if (n == 8 && !strcmp(f[0], "settings")) {
+            caTrusted = atoi(f[1]); nexp = atoi(f[2]); nwill = atoi(f[3]); ndays = atol(f[4]); noproxy = atoi(f[5]); samekey = atoi(f[6]);
+            unsigned last = (unsigned)strtoul(f[7], NULL, 10);
+            seq = seq < last ? last : seq;
+        }
+        else if (n == 10 && !strcmp(f[0], "request") && nreq < MAXR) {
+            Request *r = &req[nreq++];
+            CP(r->id, f[1]); CP(r->rid, f[2]); CP(r->type, f[3]); CP(r->host, f[4]); CP(r->user, f[5]);
+            CP(r->state, f[6]); CP(r->last, f[7]); CP(r->cert, f[8]); CP(r->note, f[9]);
+        }
+        else if (n == 12 && !strcmp(f[0], "cert") && ncert < MAXC) {
+            Cert *c = &cert[ncert++];
+            CP(c->cn, f[1]); CP(c->id, f[2]); CP(c->type, f[3]); CP(c->host, f[4]); CP(c->user, f[5]);
+            c->serial = strtoull(f[6], NULL, 10); c->from = (time_t)strtoll(f[7], NULL, 10); c->to = (time_t)strtoll(f[8], NULL, 10);
+            c->nexp = atoi(f[9]); c->nwill = atoi(f[10]); c->days = atol(f[11]);
+        }
+    }
+    fclose(fp);
+}
+static void save(void)
+{
+    FILE *f = fopen(statePath, "w");
+    int i;
+    if (!f) { klog(1, "could not write the state file %s", statePath); return; }
+    fprintf(f, "settings\t%d\t%d\t%d\t%ld\t%d\t%d\t%u\n", caTrusted, nexp, nwill, ndays, noproxy, samekey, seq);
+    for (i = 0; i < nreq; i++)
+        fprintf(f, "request\t%s\t%s\t%s\t%s\t%s\t%s\t%s\t%s\t%s\n", req[i].id, req[i].rid, req[i].type, req[i].host,
+                req[i].user, req[i].state, req[i].last, req[i].cert, req[i].note);
+    for (i = 0; i < ncert; i++)
+        fprintf(f, "cert\t%s\t%s\t%s\t%s\t%s\t%llu\t%lld\t%lld\t%d\t%d\t%ld\n", cert[i].cn, cert[i].id, cert[i].type, cert[i].host,
+                cert[i].user, cert[i].serial, (long long)cert[i].from, (long long)cert[i].to, cert[i].nexp, cert[i].nwill, cert[i].days);
+    fclose(f);
+    stat(statePath, &seen);
+}
+/* the service file when $KEYMANAGERCTRL_CONF names another one, then the state */
+static void load(void)
+{
+    static char loaded[1024] = "\n";
+    const char *path = getenv("KEYMANAGERCTRL_CONF");
+    if (!path || !*path) path = "KeyManagerCtrl.conf";
+    if (strcmp(loaded, path)) { CP(loaded, path); readConf(path); }
+    readState();
 }
 static int reach(const char *host, uint32_t port) { load(); return *conf.host && !strcmp(S(host), conf.host) && port == conf.port; }
 static int unreached(uint16_t *msg, const char *host, uint32_t port)
@@ -256,6 +331,8 @@ static int passOk(const Account *a, const char *pw)
     size_t n = t ? (size_t)(t - pw) : strlen(S(pw));
     return a && strlen(a->pw) == n && !strncmp(a->pw, S(pw), n) && (!t || !strcmp(t + 3, a->code));
 }
+/* a password that passOk took carries the account's invitation code, which approves */
+static int invited(const char *pw) { return strstr(S(pw), "\t1\t") != NULL; }
 static const char *ruleState(const Account *a)
 {
     return !strcmp(a->rule, "approve") ? "approved" : !strcmp(a->rule, "reject") ? "rejected" : "requested";
@@ -263,6 +340,7 @@ static const char *ruleState(const Account *a)
 static Request *findReq(const char *id)
 {
     int i;
+    load();
     for (i = 0; i < nreq; i++) if (!strcmp(req[i].rid, S(id)) || !strcmp(req[i].id, S(id))) return &req[i];
     return NULL;
 }
@@ -273,7 +351,7 @@ static Request *newestReq(const char *host, const char *user, const char *type)
         if (!strcmp(req[i].host, S(host)) && !strcmp(req[i].user, S(user)) && !strcmp(req[i].type, S(type))) return &req[i];
     return NULL;
 }
-static Request *addReq(const char *host, const Account *a, const char *type, const char *note)
+static Request *addReq(const char *host, const Account *a, const char *type, const char *note, const char *state, const char *certId)
 {
     Request *r = nreq < MAXR ? &req[nreq++] : NULL;
     if (!r) return NULL;
@@ -281,9 +359,10 @@ static Request *addReq(const char *host, const Account *a, const char *type, con
     seq++;
     snprintf(r->id, sizeof r->id, "%u", seq);
     snprintf(r->rid, sizeof r->rid, "RQ%08X%04X", (unsigned)time(NULL), seq & 0xFFFF);
-    CP(r->type, type); CP(r->host, host); CP(r->user, a->id); CP(r->state, ruleState(a)); CP(r->note, note);
+    CP(r->type, type); CP(r->host, host); CP(r->user, a->id); CP(r->state, state); CP(r->note, note); CP(r->cert, certId);
     stamp(time(NULL), r->last);
     klog(0, "request %s of %s (%s) on %s: %s", r->rid, r->user, r->type, r->host, r->state);
+    save();
     return r;
 }
 static void reqJson(Buf *b, const Request *r)
@@ -368,7 +447,7 @@ static int install(const uint16_t *pp, char *m, size_t cap)
         p += strlen(tag);
         if (strcspn(p, "<") == strlen(ca) && !strncmp(p, ca, strlen(ca))) count++;
     }
-    caTrusted |= count > 0;
+    if (count) { caTrusted = 1; save(); }
     if (count) snprintf(m, cap, "%d CA certificate(s) installed: %s.", count, ca);
     else snprintf(m, cap, n ? "The file %.500s names no CA certificate of %.255s." : "The file %.500s is empty.", path, conf.host);
     klog(count ? 0 : 1, "%s", m);
@@ -401,6 +480,7 @@ static void certJson(Buf *b, const Cert *c)
 static Cert *findCert(const char *id)
 {
     int i;
+    load();
     for (i = 0; i < ncert; i++) if (!strcmp(cert[i].id, S(id))) return &cert[i];
     return NULL;
 }
@@ -418,6 +498,7 @@ static void detailJson(Buf *b, const Cert *c, const char *id, int machine)
     js(b, "issuer", c ? ca : "");
     add(b, "}");
 }
+API void deleteCertificate(const char *certificateId);
 static unsigned long long mix(unsigned long long x)
 {
     x += 0x9E3779B97F4A7C15ULL;
@@ -428,21 +509,23 @@ static unsigned long long mix(unsigned long long x)
 /* the device side of entryDevice/entryDevicePlus: installs the certificate of an approved request */
 static int issue(const char *rid, const char *pw, RemoveSignatureFn rs, MessageBoxFn mb, uint16_t *msg)
 {
-    Request *r = findReq(rid);
-    Account *a = r ? account(r->user) : NULL;
+    Request *r = findReq(rid), q;
+    Account *a;
     unsigned long long h;
     const char *p;
     Cert *c;
     int i;
     if (!r) return fail(msg, "The request %.255s was not found.", S(rid));
-    if (!passOk(a, pw)) return fail(msg, "The password of %s is incorrect.", r->user);
-    if (strcmp(r->state, "approved")) return fail(msg, "The request %s is not approved (%s).", r->rid, r->state);
+    q = *r;   /* r may move when the state is read again, as while the callbacks wait on the user */
+    a = account(q.user);
+    if (!passOk(a, pw)) return fail(msg, "The password of %s is incorrect.", q.user);
+    if (strcmp(q.state, "approved")) return fail(msg, "The request %s is not approved (%s).", q.rid, q.state);
     if (rs) {
         uint16_t ps[CAP_PATH], pp[CAP_PATH], j[1024];
         char m[1024];
         Buf b = { "{", 1 };
         if (!caTrusted) {
-            js(&b, "tag", "HTTPSwarning"); js(&b, "param1", r->host); add(&b, "}");
+            js(&b, "tag", "HTTPSwarning"); js(&b, "param1", q.host); add(&b, "}");
             put16(j, sizeof j / 2, b.s);
             if (mb(j) != 1) return fail(msg, "The installation was cancelled.");
         }
@@ -450,18 +533,20 @@ static int issue(const char *rid, const char *pw, RemoveSignatureFn rs, MessageB
         rs(ps, pp);
         if (!install(pp, m, sizeof m)) { put16(msg, CAP_MSG, m); return 0; }
     }
+    if (*q.cert) deleteCertificate(q.cert);   /* an update replaces the certificate it names */
     if (ncert == MAXC) return fail(msg, "The certificate store is full.");
     c = &cert[ncert++];
     memset(c, 0, sizeof *c);
-    CP(c->cn, r->user); CP(c->type, r->type); CP(c->host, r->host); CP(c->user, r->user);
+    CP(c->cn, q.user); CP(c->type, q.type); CP(c->host, q.host); CP(c->user, q.user);
     c->serial = (unsigned long long)time(NULL) << 16 | (++seq & 0xFFFF);
-    for (h = c->serial, p = r->host; *p; p++) h = mix(h ^ (unsigned char)*p);
+    for (h = c->serial, p = q.host; *p; p++) h = mix(h ^ (unsigned char)*p);
     for (i = 0; i < 5; i++) snprintf(c->id + 8 * i, 9, "%08X", (unsigned)((h = mix(h)) >> 32));
     c->from = time(NULL);
-    c->to = c->from + 365 * 86400L;
+    c->to = c->from + certDays * 86400L;
     c->nexp = nexp; c->nwill = nwill; c->days = ndays;
-    klog(0, "certificate %s (serial %llX) of %s installed in the %s store; request %s done", c->id, c->serial, c->cn, c->type, r->rid);
-    memmove(r, r + 1, (size_t)(req + --nreq - r) * sizeof *r);
+    klog(0, "certificate %s (serial %llX) of %s installed in the %s store; request %s done", c->id, c->serial, c->cn, c->type, q.rid);
+    if ((r = findReq(q.rid))) memmove(r, r + 1, (size_t)(req + --nreq - r) * sizeof *r);
+    save();
     return done(msg);
 }
 
@@ -553,7 +638,7 @@ API int logon(const char *host, uint32_t port, const char *user, const char *pas
     if (!reach(host, port)) return unreached(msg, host, port);
     if (!passOk(a, password)) return fail(msg, "The user ID or password is incorrect.");
     r = newestReq(host, user, type);
-    userInfo(logonInfo, a, host, type, strcmp(a->rule, "approve") ? "ready" : "approved", r ? r->note : "");
+    userInfo(logonInfo, a, host, type, strcmp(a->rule, "approve") && !invited(password) ? "ready" : "approved", r ? r->note : "");
     klog(0, "logon %s on %s:%u", a->id, host, (unsigned)port);
     return done(msg);
 }
@@ -566,13 +651,14 @@ API int applyRequest(const char *host, uint32_t port, const char *user, const ch
     Request *r;
     if (!reach(host, port)) return unreached(msg, host, port);
     if (!passOk(a, password)) return fail(msg, "The user ID or password is incorrect.");
-    if (!(r = addReq(host, a, machineStore ? "Computer" : "User", deviceNote))) return fail(msg, "Too many requests.");
+    if (!(r = addReq(host, a, machineStore ? "Computer" : "User", deviceNote, invited(password) ? "approved" : ruleState(a), certificateId)))
+        return fail(msg, "Too many requests.");
     klog(0, "request %s: mail \"%s\", reason \"%s\", certificate \"%s\"", r->rid, S(mail), S(description), S(certificateId));
     put8(status, CAP_STATE, r->state);
     return done(msg);
 }
 
-API int64_t getRequestInfoCount(void) { return nreq; }
+API int64_t getRequestInfoCount(void) { load(); return nreq; }
 
 API int64_t getRequestInfoLength_byIndex(uint32_t index)
 {
@@ -608,7 +694,7 @@ API void getRequestInfo(const char *requestId, char *out)
 API void setDeviceNote(const char *requestId, const char *note)
 {
     Request *r = findReq(requestId);
-    if (r) { CP(r->note, note); klog(0, "request %s: device note \"%s\"", r->rid, r->note); }
+    if (r) { CP(r->note, note); klog(0, "request %s: device note \"%s\"", r->rid, r->note); save(); }
 }
 
 /* "drop:<id>" asks whether the request may be withdrawn */
@@ -630,10 +716,11 @@ API int dropRequest(const char *requestId, const char *password, uint16_t *msg)
 {
     Request *r = findReq(requestId);
     if (!r) return fail(msg, "The request %.255s was not found.", S(requestId));
-    if (!passOk(account(r->user), password)) return fail(msg, "The password of %s is incorrect.", r->user);
+    if (strcmp(conf.mode, "invitation") && !passOk(account(r->user), password)) return fail(msg, "The password of %s is incorrect.", r->user);
     strcpy(r->state, "dropped");
     stamp(time(NULL), r->last);
     klog(0, "request %s dropped", r->rid);
+    save();
     return done(msg);
 }
 
@@ -643,6 +730,7 @@ API int deleteRequest(const char *requestId, uint16_t *msg)
     if (!r) return fail(msg, "The request %.255s was not found.", S(requestId));
     klog(0, "request %s deleted", r->rid);
     memmove(r, r + 1, (size_t)(req + --nreq - r) * sizeof *r);
+    save();
     return done(msg);
 }
 
@@ -656,7 +744,8 @@ API int entryDevicePlus(const char *requestId, const char *password, RemoveSigna
     return issue(requestId, password, removeSignature, messageBox, msg);
 }
 
-/* the code must be that of the account the logon info names; the invitation makes (or keeps) its request */
+/* the code must be that of the account the logon info names; the invitation approves the request it
+   makes, or the one it keeps, which moves to the end of the list, where setDeviceNote's caller looks */
 API int acceptInvitation(const char *logonInfo, const char *code, char *info, uint16_t *msg)
 {
     char f[3][256] = { "", "", "" };
@@ -673,7 +762,16 @@ API int acceptInvitation(const char *logonInfo, const char *code, char *info, ui
     a = account(f[0]);
     if (a && *a->code && !strcmp(a->code, S(code))) {
         r = newestReq(f[1], a->id, f[2]);
-        if (!r || (strcmp(r->state, "requested") && strcmp(r->state, "approved"))) r = addReq(f[1], a, f[2], "");
+        if (!r || (strcmp(r->state, "requested") && strcmp(r->state, "approved"))) r = addReq(f[1], a, f[2], "", "approved", "");
+        else {
+            Request kept = *r;
+            memmove(r, r + 1, (size_t)(req + nreq - 1 - r) * sizeof *r);
+            r = &req[nreq - 1];
+            *r = kept;
+            strcpy(r->state, "approved");
+            stamp(time(NULL), r->last);
+            save();
+        }
     }
     js(&b, "state", r ? r->state : ""); js(&b, "device.note.title", r ? a->title : ""); js(&b, "device.note.value", r ? r->note : "");
     add(&b, "}");
@@ -689,7 +787,7 @@ API void getCertificateDetail(int machineStore, const char *certificateId, char 
     put8(out, CAP_DETAIL, b.s);
 }
 
-API int64_t getCertificateInfoCount(void) { return ncert; }
+API int64_t getCertificateInfoCount(void) { load(); return ncert; }
 
 API int64_t getCertificateInfoLength_byIndex(uint32_t index)
 {
@@ -712,6 +810,7 @@ API void deleteCertificate(const char *certificateId)
     if (!c) { klog(1, "deleteCertificate: %s not found", S(certificateId)); return; }
     klog(0, "certificate %s of %s deleted", c->id, c->cn);
     memmove(c, c + 1, (size_t)(cert + --ncert - c) * sizeof *c);
+    save();
 }
 
 API void displayCertificate(const char *certificateId)
@@ -733,6 +832,7 @@ API void setSettingNotifyDefaultValue(int isExpired, int willExpire, int64_t day
     load();
     nexp = isExpired != 0; nwill = willExpire != 0; ndays = (long)days;
     klog(0, "notification defaults: expired %d, will expire %d, %ld days", nexp, nwill, ndays);
+    save();
 }
 
 /* as set, and applied to every installed certificate */
@@ -741,12 +841,13 @@ API void updateSettingNotifyDefaultValue(int isExpired, int willExpire, int64_t 
     int i;
     setSettingNotifyDefaultValue(isExpired, willExpire, days);
     for (i = 0; i < ncert; i++) { cert[i].nexp = nexp; cert[i].nwill = nwill; cert[i].days = ndays; }
+    save();
 }
 
-API uint8_t getNotUseProxyServerFlag(void) { return (uint8_t)noproxy; }
-API void setNotUseProxyServerFlag(int notUse) { noproxy = notUse != 0; klog(0, "no proxy: %d", noproxy); }
-API uint8_t getUseSameKeySetFlag(void) { return (uint8_t)samekey; }
-API void setUseSameKeySetFlag(int use) { samekey = use != 0; klog(0, "same key set: %d", samekey); }
+API uint8_t getNotUseProxyServerFlag(void) { load(); return (uint8_t)noproxy; }
+API void setNotUseProxyServerFlag(int notUse) { load(); noproxy = notUse != 0; klog(0, "no proxy: %d", noproxy); save(); }
+API uint8_t getUseSameKeySetFlag(void) { load(); return (uint8_t)samekey; }
+API void setUseSameKeySetFlag(int use) { load(); samekey = use != 0; klog(0, "same key set: %d", samekey); save(); }
 
 API int getVersion(char *out) { put8(out, CAP_VER, VERSION); return 1; }
 
@@ -765,25 +866,57 @@ API void getSystemInformation(char *out)
     put8(out, CAP_SYS, b.s);
 }
 
+/* one address of getMacAddress's list; false, and not added, when the list is full */
+static int macEntry(Buf *b, const char *mac, const char *ip, int loopback, const char *description, const char *name)
+{
+    size_t mark = b->n;
+    add(b, "%s{", sep(b));
+    js(b, "macAddress", mac); js(b, "IPaddress", ip); js(b, "type", loopback ? "loopback" : "ethernet");
+    js(b, "description", description); js(b, "name", name);
+    add(b, "}");
+    if (b->n + 2 < CAP_MAC) return 1;
+    b->n = mark;
+    return 0;
+}
+
 API void getMacAddress(char *out)
 {
     Buf b = { "[", 1 };
-#ifndef _WIN32
+    int room = 1;
+#ifdef _WIN32
+    ULONG size = 16384, flags = GAA_FLAG_SKIP_ANYCAST | GAA_FLAG_SKIP_MULTICAST | GAA_FLAG_SKIP_DNS_SERVER, rc;
+    IP_ADAPTER_ADDRESSES *list = malloc(size), *i;
+    if ((rc = GetAdaptersAddresses(AF_UNSPEC, flags, NULL, list, &size)) == ERROR_BUFFER_OVERFLOW) {
+        free(list);
+        list = malloc(size);
+        rc = GetAdaptersAddresses(AF_UNSPEC, flags, NULL, list, &size);
+    }
+    for (i = rc == NO_ERROR ? list : NULL; i && room; i = i->Next) {
+        IP_ADAPTER_UNICAST_ADDRESS *u;
+        char mac[64] = "", description[512], name[512];
+        ULONG k;
+        for (k = 0; k < i->PhysicalAddressLength && k < 8; k++) snprintf(mac + strlen(mac), 4, "%s%02x", k ? ":" : "", i->PhysicalAddress[k]);
+        from16(description, sizeof description, (const uint16_t *)i->Description);
+        from16(name, sizeof name, (const uint16_t *)i->FriendlyName);
+        for (u = i->FirstUnicastAddress; u && room; u = u->Next) {
+            SOCKADDR *sa = u->Address.lpSockaddr;
+            char ip[64] = "";
+            inet_ntop(sa->sa_family, sa->sa_family == AF_INET ? (void *)&((SOCKADDR_IN *)sa)->sin_addr : (void *)&((SOCKADDR_IN6 *)sa)->sin6_addr, ip, sizeof ip);
+            room = macEntry(&b, mac, ip, i->IfType == IF_TYPE_SOFTWARE_LOOPBACK, description, name);
+        }
+    }
+    free(list);
+#else
     struct ifaddrs *list, *i;
     if (!getifaddrs(&list)) {
-        for (i = list; i; i = i->ifa_next) {
+        for (i = list; i && room; i = i->ifa_next) {
             int family = i->ifa_addr ? i->ifa_addr->sa_family : 0;
             char ip[64] = "", mac[64], path[320];
-            size_t mark = b.n;
             if (family != AF_INET && family != AF_INET6) continue;
             getnameinfo(i->ifa_addr, family == AF_INET ? sizeof(struct sockaddr_in) : sizeof(struct sockaddr_in6), ip, sizeof ip, NULL, 0, NI_NUMERICHOST);
             snprintf(path, sizeof path, "/sys/class/net/%.255s/address", i->ifa_name);
             readline(path, mac, sizeof mac);
-            add(&b, "%s{", sep(&b));
-            js(&b, "macAddress", mac); js(&b, "IPaddress", ip); js(&b, "type", i->ifa_flags & IFF_LOOPBACK ? "loopback" : "ethernet");
-            js(&b, "description", ""); js(&b, "name", i->ifa_name);
-            add(&b, "}");
-            if (b.n + 2 >= CAP_MAC) { b.n = mark; break; }
+            room = macEntry(&b, mac, ip, i->ifa_flags & IFF_LOOPBACK, "", i->ifa_name);
         }
         freeifaddrs(list);
     }

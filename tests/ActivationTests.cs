@@ -29,6 +29,22 @@ namespace keymanagerV2win_ver2.Tests
         }
 
         [Fact]
+        public async Task Update_ReplacesTheCertificateItNames()
+        {
+            Service.Start(Service.Account("act-update", "approve"));
+            var old = await Service.Install("act-update", false);
+            var connection = new Connection();
+            var message = connection.GetStringLength("errorMessage");
+            // The identification page of an update applies with the certificate's ID.
+            Assert.True(await connection.StartApplyConnectionAsync(Service.Host, Service.Port, "act-update", Service.Password("act-update"), false, "", "", "",
+                old.ID, connection.GetStringLength("state"), message), message.ToString());
+
+            Assert.True(await connection.StartProcedureAsync(null, Service.Password("act-update"), message), message.ToString());
+
+            Assert.NotEqual(old.ID, CertificateManager.Instance().CertificateItems().Single(info => info.UserID == "act-update").ID);
+        }
+
+        [Fact]
         public async Task Procedure_WithoutARequest_InstallsTheNewestRequest()
         {
             Service.Start(Service.Account("act-newest", "approve"));

@@ -22,9 +22,12 @@ namespace keymanagerV2win_ver2.Tests
         }
 
         [Fact]
-        public async Task AcceptInvitation_WithTheAccountsCode_GivesTheStateAndTheDeviceNoteTitle()
+        public async Task AcceptInvitation_WithTheAccountsCode_ApprovesTheKeptRequestWhichTakesTheDeviceNote()
         {
-            Service.Start("service.mode=invitation\n", Service.Account("inv-accept", "hold", "Device name"));
+            Service.Start("service.mode=invitation\n", Service.Account("inv-accept", "hold", "Device name"), Service.Account("inv-other", "hold"));
+            // A held request chosen in the certificate list, with a newer one of another user after it.
+            await Service.Apply("inv-accept", false);
+            await Service.Apply("inv-other", false);
             string loginInfo = await Logon("inv-accept");
             var connection = new Connection();
             var message = connection.GetStringLength("errorMessage");
@@ -33,8 +36,13 @@ namespace keymanagerV2win_ver2.Tests
             Assert.True(await connection.StartAcceptInvitation(loginInfo, Service.Code("inv-accept"), status, message), message.ToString());
 
             var info = JsonConvert.DeserializeObject<AcceptInvitationInfo>(status.ToString());
-            Assert.Equal("requested", info.state);
+            Assert.Equal("approved", info.state);
             Assert.Equal("Device name", info.deviceNoteTitle);
+            // The description page that follows writes the note to the last request.
+            connection.Set_DeviceNote_to_Request("Desk 7");
+            Assert.Equal("Desk 7", RequestManager.Instance().GetRequestInfo(Service.Host, "inv-accept", false).deviceNote);
+            Assert.Equal("", RequestManager.Instance().GetRequestInfo(Service.Host, "inv-other", false).deviceNote);
+            Assert.Equal(2, RequestManager.Instance().RequestItems().Count);
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using keymanagerV2win_ver2.Modules;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace keymanagerV2win_ver2.Tests
@@ -47,6 +49,27 @@ namespace keymanagerV2win_ver2.Tests
                 Assert.True(launched.ParseScheme(Link("host=localhost&user=link-sn&sn=" + sn)));
                 Assert.Equal(certificate.ID, launched.GetThumbprint());
             }
+        }
+
+        [Fact]
+        public async Task SilentMode_WithTheAccountsCode_ApprovesAndInstallsForAHeldAccount()
+        {
+            Service.Start(Service.Account("link-held", "hold"));
+            var connection = new Connection();
+            var message = connection.GetStringLength("errorMessage");
+            var status = connection.GetStringLength("logonInfo");
+            // A link's password carries its code, as the silent mode sends it.
+            string password = Service.Password("link-held") + "\t1\t" + Service.Code("link-held");
+
+            Assert.True(connection.NoUIStartUserPasswordConnectionAsync(Service.Host, Service.Port, "link-held", password, true, status, message), message.ToString());
+            Assert.Equal("approved", JsonConvert.DeserializeObject<UserInfo>(status.ToString()).state);
+            Assert.True(connection.NoUIStartApplyConnectionAsync(Service.Host, Service.Port, "link-held", password, true, "", "", "", "", status, message), message.ToString());
+            var request = RequestManager.Instance().GetRequestInfo(Service.Host, "link-held", true);
+            Assert.Equal("approved", request.State);
+
+            // The silent mode's Plus variant passes callbacks Mono cannot marshal; the plain one installs alike.
+            Assert.True(await connection.StartProcedureAsync(request, Service.Password("link-held"), message), message.ToString());
+            Assert.Single(CertificateManager.Instance().CertificateItems(), info => info.UserID == "link-held");
         }
 
         [Fact]

@@ -5,8 +5,8 @@ using System.Threading.Tasks;
 using keymanagerV2win_ver2.Modules;
 using Xunit;
 
-// The stand-in keeps its requests and certificates for the life of the process, and its
-// service file and log are named by process-wide environment variables.
+// The stand-in's service file, and so the state file beside it, and its log are named by
+// process-wide environment variables.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace keymanagerV2win_ver2.Tests

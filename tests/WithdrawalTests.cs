@@ -30,6 +30,19 @@ namespace keymanagerV2win_ver2.Tests
         }
 
         [Fact]
+        public async Task Withdrawal_InInvitationMode_HasNoPasswordToGive()
+        {
+            Service.Start("service.mode=invitation\n", Service.Account("wd-invited", "hold"));
+            var request = await Service.Apply("wd-invited", false);
+            var message = new Connection().GetStringLength("errorMessage");
+
+            // Its page set has no login page, so the password is empty.
+            Assert.True(await new Connection().StartWithDrawnAsync(request.Requestid, "", message), message.ToString());
+
+            Assert.Equal("dropped", RequestManager.Instance().GetRequestInfo(Service.Host, "wd-invited", false).State);
+        }
+
+        [Fact]
         public async Task WithdrawalLogin_WithAWrongPassword_FailsWithAMessage()
         {
             Service.Start(Service.Account("wd-wrong", "hold"));

@@ -270,8 +270,8 @@ static void readState(void)
     while (fgets(line, sizeof line, fp)) {
         int n = split(line, f, 12);
         if (n == 8 && !strcmp(f[0], "settings")) {
-            caTrusted = atoi(f[1]); nexp = atoi(f[2]); nwill = atoi(f[3]); ndays = atol(f[4]); noproxy = atoi(f[5]); samekey = atoi(f[6]);
             unsigned last = (unsigned)strtoul(f[7], NULL, 10);
+            caTrusted = atoi(f[1]); nexp = atoi(f[2]); nwill = atoi(f[3]); ndays = atol(f[4]); noproxy = atoi(f[5]); samekey = atoi(f[6]);
             seq = seq < last ? last : seq;
         }
         else if (n == 10 && !strcmp(f[0], "request") && nreq < MAXR) {

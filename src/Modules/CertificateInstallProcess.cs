@@ -14,15 +14,15 @@ namespace keymanagerV2win_ver2.Modules
         {
             // ホスト接続・証明書有効性確認
             Logger.AddLog(0, "NoUIMode Info : Start HostPortConnect");
-            HostPortConnect();
+            if (!HostPortConnect()) return;
             Logger.AddLog(0, "NoUIMode Info : Finish HostPortConnect");
             // ユーザーID・パスワード認証
             Logger.AddLog(0, "NoUIMode Info : Start UserIDPasswordConnect");
-            UserIDPasswordConnect();
+            if (!UserIDPasswordConnect()) return;
             Logger.AddLog(0, "NoUIMode Info : Finish UserIDPasswordConnect");
             // 招待メール・メールアドレス認証
             Logger.AddLog(0, "NoUIMode Info : Start InvitationConnect");
-            InvitationConnect();
+            if (!InvitationConnect()) return;
             Logger.AddLog(0, "NoUIMode Info : Finish InvitationConnect");
             // 使用申請
             Logger.AddLog(0, "NoUIMode Info : Start UsageProcedureStart");
@@ -35,7 +35,7 @@ namespace keymanagerV2win_ver2.Modules
         /// <summary>
         /// 宛先設定
         /// </summary>
-        private void HostPortConnect()
+        private bool HostPortConnect()
         {
             Connection connection = new Connection();
 
@@ -48,6 +48,7 @@ namespace keymanagerV2win_ver2.Modules
             {
                 Logger.AddLog(0, "NoUIMode Error : " + connectResult.message);
                 System.Windows.Application.Current.Shutdown();
+                return false;
             }
             // 認証局証明書インストール
             if (!connectResult.server_cert_verify.isVerified || !connectResult.server_cert_verify.isTrusted)
@@ -60,15 +61,16 @@ namespace keymanagerV2win_ver2.Modules
                 {
                     Logger.AddLog(0, "NoUIMode Error : " + installCACertificateResult.message.ToString());
                     System.Windows.Application.Current.Shutdown();
-                    return;
+                    return false;
                 }
             }
+            return true;
         }
 
         /// <summary>
         /// ユーザIDパスワード認証
         /// </summary>
-        private void UserIDPasswordConnect()
+        private bool UserIDPasswordConnect()
         {
             Connection connection = new Connection();
 
@@ -107,7 +109,7 @@ namespace keymanagerV2win_ver2.Modules
                     {
                         Logger.AddLog(0, "NoUIMode Error : " + errorMessage.ToString());
                         System.Windows.Application.Current.Shutdown();
-                        return;
+                        return false;
                     }
                 }
             }
@@ -115,13 +117,15 @@ namespace keymanagerV2win_ver2.Modules
             {
                 Logger.AddLog(0, "NoUIMode Error : " + errorMessage.ToString());
                 System.Windows.Application.Current.Shutdown();
+                return false;
             }
+            return true;
         }
 
         /// <summary>
         /// 招待メール認証
         /// </summary>
-        private void InvitationConnect()
+        private bool InvitationConnect()
         {
             Connection connection = new Connection();
             StringBuilder errorMessage = connection.GetStringLength("errorMessage");
@@ -148,7 +152,9 @@ namespace keymanagerV2win_ver2.Modules
             {
                 Logger.AddLog(0, "NoUIMode Error : " + errorMessage.ToString());
                 System.Windows.Application.Current.Shutdown();
+                return false;
             }
+            return true;
         }
 
         /// <summary>

@@ -238,8 +238,8 @@ namespace keymanagerV2win_ver2.ViewModels
 
                         var indicator = new IndicatorModule();
                         ConfigWindowIndicator = Visibility.Visible;
-                        // If the text fails to parse, this throws after _isProcessing was set to
-                        // true, so it stays true and later settings changes are skipped.
+                        // The box's TextChanged handler lets only whole numbers from 1 to 120
+                        // through, so the parse does not throw with _isProcessing set.
                         updateSettingNotifyDefaultValue(_notificationCheck, _willNotificationCheck, Int32.Parse(value));
                         ConfigWindowIndicator = Visibility.Hidden;
                         _isProcessing = false;
@@ -308,6 +308,9 @@ namespace keymanagerV2win_ver2.ViewModels
             Boolean notifyIsExpired = (isExpired == 1);
             Boolean notifyWillExpire = (willExpire == 1);
             int days = Marshal.ReadInt32(pDays);
+            Marshal.FreeHGlobal(fNotifyIsExpired);
+            Marshal.FreeHGlobal(fNotifyWillExpire);
+            Marshal.FreeHGlobal(pDays);
             // NotificateDays is assigned first, so the later notify setters always find numeric
             // text. Because _isInitialized is still false here, none of these calls reach
             // updateSettingNotifyDefaultValue.

@@ -183,8 +183,8 @@ namespace keymanagerV2win_ver2.ViewModels
             //他の場合
             else
             {
-                Logger.AddScreenTransitionLog(Resources.logOperationPageDeviceNote, Resources.logOperationPageInputUserIDPassword);
-                //ユーザアカウントページに切り替え
+                Logger.AddScreenTransitionLog(Resources.logOperationPageDeviceNote, Resources.logOperationPageConfirm);
+                //確認ページに切り替え
                 LeftPaneTransition leftPaneTransition = new LeftPaneTransition();
                 // The flag stays set until TransitionEventNextScreen runs after the animation.
                 leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.nextConfirmation, TransitionEventNextScreen, (int)PageProgressImageChoice.circleStatusBarInputUserIDPassword);

@@ -173,8 +173,8 @@ namespace keymanagerV2win_ver2.ViewModels
 
             var sbConnectResult = connection.GetStringLength("errorMessage");
 
-            // uint.Parse throws for a port that is not numeric or is outside the uint range. The
-            // result is written as JSON into sbConnectResult.
+            // The port box lets only whole numbers from 0 to 65535 through, so uint.Parse does not
+            // throw. The result is written as JSON into sbConnectResult.
             await connection.StartHostConnectionAndVerifyAsync(
                 ApplicationStatus.host,
                 uint.Parse(ApplicationStatus.port),

@@ -107,9 +107,7 @@ namespace keymanagerV2win_ver2.ViewModels
             }
 
             _isProcessing = true;
-            // The click is logged with the user button name as well, so logs cannot tell the two
-            // buttons apart.
-            Logger.AddButtonClickLog("URLSchemeCertificateStorePage", "URLSchemeCertificateStorePageUserButton");
+            Logger.AddButtonClickLog("URLSchemeCertificateStorePage", "URLSchemeCertificateStorePageMachineButton");
             // True selects the computer store.
             ApplicationStatus.strageLocation = true;
             if (0 < ApplicationStatus.urlSchemeMode.Length)

@@ -159,11 +159,11 @@ namespace keymanagerV2win_ver2.ViewModels
         /// <summary>
         /// Runs the remaining stages, then routes by where progress stopped: 100 finishes (closing
         /// the window in mode "3", else the result page); anything lower goes to the device-note
-        /// page.
+        /// page. A failed stage has closed the window already, so nothing follows it.
         /// </summary>
         private async void LoadControl()
         {
-            await startProgress();
+            if (!await startProgress()) return;
             if (_prgValue == 100)
             {
                 if (string.Equals(ApplicationStatus.urlSchemeMode, "3"))
@@ -245,11 +245,11 @@ namespace keymanagerV2win_ver2.ViewModels
         /// Each stage runs only when progress sits exactly at its starting value, so a stage that
         /// fails and leaves progress unchanged skips every later stage.
         /// </summary>
-        private async Task startProgress()
+        private async Task<bool> startProgress()
         {
             // The steps run off the UI thread because UpdateProgress sleeps between ticks; every
             // UI change inside goes through the dispatcher.
-            await Task.Run(async () =>
+            return await Task.Run(async () =>
             {
                 if (_prgValue == 0)
                 {
@@ -259,36 +259,35 @@ namespace keymanagerV2win_ver2.ViewModels
                         ProgressMessage = Properties.Resources.URLSchemeActivateServerConnect;
                         FirstCheckImage = setBitmapImage("../Resources/icon_status_04.png");
                     });
-                    await HostPortConnect();
-                    // The failure paths in HostPortConnect return normally, so progress still
-                    // advances to 25 after a refused connection or a declined certificate.
+                    if (!await HostPortConnect()) return false;
                     UpdateProgress(0, 25);
                 }
                 if (_prgValue == 25)
                 {
-                    await UserIDPasswordConnect();
+                    if (!await UserIDPasswordConnect()) return false;
                     UpdateProgress(25, 50);
                 }
                 if (_prgValue == 50)
                 {
-                    await InvitationConnect();
+                    if (!await InvitationConnect()) return false;
                     UpdateProgress(50, 75);
                     // Stops at 75 so the device note can be collected first; the constructor
                     // resumes from 75 when this view model is created with deviceNote set.
                     if (ApplicationStatus.deviceNote == true)
                     {
-                        return;
+                        return true;
                     }
                 }
                 if (_prgValue == 75)
                 {
-                    await UsageProcedureStart();
+                    if (!await UsageProcedureStart()) return false;
                     UpdateProgress(75, 100);
                 }
                 Thread.Sleep(100);
+                return true;
             });
         }
-        private async Task HostPortConnect()
+        private async Task<bool> HostPortConnect()
         {
             Connection tConnection = new Connection();
             StringBuilder connectResultJSONP = tConnection.GetStringLength("errorMessage");
@@ -303,7 +302,7 @@ namespace keymanagerV2win_ver2.ViewModels
                     NORDEVANMessageBoxModule.ErrorMessageBoxShow(connectResult.message);
                     Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w is URLSchemeWindow).Close();
                 });
-                return;
+                return false;
             }
             // An unverified or untrusted server certificate needs the user's consent before its CA
             // certificate is installed.
@@ -319,9 +318,14 @@ namespace keymanagerV2win_ver2.ViewModels
                 {
                     tMessageBosResult = NORDEVANMessageBoxModule.SelectMessageBoxShow(szWarningRefined, szTitle, "EndContinue");
                 });
+                // Declining ends the link, as the "End" button says.
                 if (MessageBoxResult.OK != tMessageBosResult)
                 {
-                    return;
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w is URLSchemeWindow).Close();
+                    });
+                    return false;
                 }
                 StringBuilder installCACertificateResultJSONP = tConnection.GetStringLength("errorMessage");
                 bool installSucceeded = await tConnection.VerifyAndInstallCACertificationAsync(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), installCACertificateResultJSONP);
@@ -334,11 +338,12 @@ namespace keymanagerV2win_ver2.ViewModels
                         NORDEVANMessageBoxModule.ErrorMessageBoxShow(installCACertificateResult.message.ToString());
                         Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w is URLSchemeWindow).Close();
                     });
-                    return;
+                    return false;
                 }
             }
+            return true;
         }
-        private async Task UserIDPasswordConnect()
+        private async Task<bool> UserIDPasswordConnect()
         {
             Logger.AddButtonClickLog("URLSchemeProcedurePage", "UserIDPasswordConnect");
             Connection tConnection = new Connection();
@@ -385,12 +390,12 @@ namespace keymanagerV2win_ver2.ViewModels
                             NORDEVANMessageBoxModule.ErrorMessageBoxShow(message.ToString());
                             Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w is URLSchemeWindow).Close();
                         });
-                        return;
+                        return false;
                     }
                 }
                 else
                 {
-                    return;
+                    return true;
                 }
             }
             else
@@ -400,14 +405,15 @@ namespace keymanagerV2win_ver2.ViewModels
                     NORDEVANMessageBoxModule.ErrorMessageBoxShow(message.ToString());
                     Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w is URLSchemeWindow).Close();
                 });
-                return;
+                return false;
             }
+            return true;
         }
         /// <summary>
         /// In link mode only a page switch happens here; otherwise an invitation is accepted unless
         /// the user is already approved.
         /// </summary>
-        private async Task InvitationConnect()
+        private async Task<bool> InvitationConnect()
         {
             string urlSchemeMode = ApplicationStatus.urlSchemeMode;
             if (0 < urlSchemeMode.Length)
@@ -465,16 +471,17 @@ namespace keymanagerV2win_ver2.ViewModels
                             NORDEVANMessageBoxModule.ErrorMessageBoxShow(message.ToString());
                             Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w is URLSchemeWindow).Close();
                         });
-                        return;
+                        return false;
                     }
                 }
             }
+            return true;
         }
         /// <summary>
         /// Sends the final request built from the host, user and storage setting together with the
         /// plain-text password.
         /// </summary>
-        private async Task UsageProcedureStart()
+        private async Task<bool> UsageProcedureStart()
         {
             Connection tConnection = new Connection();
             StringBuilder message = tConnection.GetStringLength("errorMessage");
@@ -494,8 +501,9 @@ namespace keymanagerV2win_ver2.ViewModels
                     NORDEVANMessageBoxModule.ErrorMessageBoxShow(message.ToString());
                     Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w is URLSchemeWindow).Close();
                 });
-                return;
+                return false;
             }
+            return true;
         }
         private void LoadedDelegate()
         {

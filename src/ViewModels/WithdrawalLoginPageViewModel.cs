@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Security;
+using System.Threading.Tasks;
 using keymanagerV2win_ver2.Modules;
 using Newtonsoft.Json;
 using Reactive.Bindings;
@@ -68,7 +69,7 @@ namespace keymanagerV2win_ver2.ViewModels
         /// <summary>
         /// 取り下げ前の認証処理
         /// </summary>
-        private async void WithdrawalLogin()
+        private async Task WithdrawalLogin()
         {
             // インジケータの表示
             var indicator = new IndicatorModule();
@@ -99,7 +100,8 @@ namespace keymanagerV2win_ver2.ViewModels
             // the error box.
             indicator.hideIndicator();
             
-            var isInvitationMode = result.serviceMode.ToString().Equals("invitation");
+            // A failed login may leave status empty, which reads as no UserInfo at all.
+            var isInvitationMode = result?.serviceMode == "invitation";
             // Success moves on to the procedure page. Failure stays here and shows the text held
             // in message.
             if (status1)
@@ -116,12 +118,12 @@ namespace keymanagerV2win_ver2.ViewModels
         /// <summary>
         /// 認証画面次へボタン処理
         /// </summary>
-        private void IdentificationPageNextButtonDelegate()
+        private async void IdentificationPageNextButtonDelegate()
         {
             if (_isProcessing) return;
             _isProcessing = true;
             Logger.AddButtonClickLog(PageType.WithdrawalLoginPage.ToString(), ButtonType.WithdrawalLoginPageNextButton.ToString());
-            this.WithdrawalLogin();   // 取り下げ処理実行
+            await this.WithdrawalLogin();   // 取り下げ処理実行
             this._isProcessing = false;
         }
 

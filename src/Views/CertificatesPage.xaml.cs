@@ -39,8 +39,9 @@ namespace keymanagerV2win_ver2.Views
 
                         // ListView内のスクロールを無視してスクロール
                         scrollViewer.ScrollToVerticalOffset(scrollViewer.VerticalOffset - e.Delta / 3);
-                        // Stops at the first ScrollViewer found; e.Handled is not set, so the
-                        // ListView still receives the same wheel event.
+                        // Stops at the first ScrollViewer found; the event is handled, so the
+                        // ListView does not scroll as well.
+                        e.Handled = true;
                         return;
                     }
                 }

@@ -48,13 +48,17 @@ namespace keymanagerV2win_ver2.Views
             }
             else//数値でない場合の挙動
             {
-                // Removes every character except digits and dots; a remaining dot (for example
-                // "1.5") still fails the integer parse, so a later pass strips characters again.
-                target.Text = Regex.Replace(target.Text, @"[^0-9.]", "");
-                // An empty result is replaced with "1", so the box never stays empty.
+                // Removes every character except digits (for example "1.5" becomes "15").
+                target.Text = Regex.Replace(target.Text, @"[^0-9]", "");
+                // An empty result is replaced with "1", so the box never stays empty; digits too
+                // many for an Int32 are past the upper bound.
                 if (String.IsNullOrEmpty(target.Text) || target.Text.Equals(" "))
                 {
                     target.Text = "1";
+                }
+                else if (!Int32.TryParse(target.Text, out tempInt))
+                {
+                    target.Text = "120";
                 }
             }
         }

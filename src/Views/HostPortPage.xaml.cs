@@ -32,9 +32,11 @@ namespace keymanagerV2win_ver2.Views
             }
             else
             {//数字以外
-                box.Text = Regex.Replace(box.Text, @"[^0-9.]", "");//数字以外は消す
-                // Input with no digits left falls back to 443.
+                box.Text = Regex.Replace(box.Text, @"[^0-9]", "");//数字以外は消す
+                // Input with no digits left falls back to 443; digits too many for an int are
+                // past the top of the port range.
                 if (string.IsNullOrEmpty(box.Text) || box.Text.Equals(" ")) box.Text = "443";
+                else if (!int.TryParse(box.Text, out _)) box.Text = "65535";
             }
         }
     }

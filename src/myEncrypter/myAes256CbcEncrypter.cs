@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -7,7 +8,8 @@ namespace myEncrypter
 {
     internal class myAes256CbcEncrypter
     {
-        private const string str_AES_Key_256 = "YOUR_32_CHARACTER_AES_KEY_HERE__";
+        // The key is a setting of the installation (App.config), not of the program.
+        private static readonly string str_AES_Key_256 = ConfigurationManager.AppSettings["linkParameterKey"];
         #region "パスワードの複合化  decodePassword(strEncoded)"
         /// <summary>
         /// パスワードの複合化
@@ -115,7 +117,7 @@ namespace myEncrypter
                     {
                         using (StreamReader sr = new StreamReader(cs))
                         {
-                            strResult = sr.ReadLine();
+                            strResult = sr.ReadToEnd();
                         }
                     }
                 }

@@ -1,11 +1,11 @@
-using Newtonsoft. Json;
-using System. Collections. Generic;
-using System. IO;
-using System. Linq;
-using System. Text;
-using System. Threading. Tasks;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
 
-namespace keymanagerV2win_ver2. Modules
+namespace keymanagerV2win_ver2.Modules
 {
     /// <summary>
     /// Holds APID values and visibility switches as strings, not booleans, so callers compare text

@@ -1,6 +1,6 @@
-using Newtonsoft. Json;
+using Newtonsoft.Json;
 
-namespace keymanagerV2win_ver2. Modules
+namespace keymanagerV2win_ver2.Modules
 {
     /// <summary>
     /// JSON model of a local certificate; ParseScheme matches SerialNumberHex against an

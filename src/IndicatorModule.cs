@@ -1,9 +1,9 @@
-using System. Linq;
-using System. Windows;
-using System. Windows. Controls;
-using keymanagerV2win_ver2. Views;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using keymanagerV2win_ver2.Views;
 
-namespace keymanagerV2win_ver2. Modules
+namespace keymanagerV2win_ver2.Modules
 {
     /// <summary>
     /// Adds and removes busy indicators in known grids; each hide call removes only the instance

@@ -1,6 +1,6 @@
-using Newtonsoft. Json;
+using Newtonsoft.Json;
 
-namespace keymanagerV2win_ver2. Modules
+namespace keymanagerV2win_ver2.Modules
 {
     /// <summary>
     /// JSON model of a certificate request; the attributes fix the wire names, so renaming a

@@ -159,7 +159,7 @@ namespace keymanagerV2win_ver2.Modules {
                 m_strPassword = HttpUtility.UrlDecode(m_strPassword);
             }
 
-/// ------------------------------------------------ Тhumbprint ///
+/// ------------------------------------------------ Thumbprint ///
             m_strThumbprint = "";
             // The serial number is matched in upper case against SerialNumberHex, so the link may
             // carry it in either case.

@@ -61,9 +61,9 @@ namespace keymanagerV2win_ver2.Tests
             // A link's password carries its code, as the silent mode sends it.
             string password = Service.Password("link-held") + "\t1\t" + Service.Code("link-held");
 
-            Assert.True(connection.NoUIStartUserPasswordConnectionAsync(Service.Host, Service.Port, "link-held", password, true, status, message), message.ToString());
+            Assert.True(connection.NoUIStartUserPasswordConnection(Service.Host, Service.Port, "link-held", password, true, status, message), message.ToString());
             Assert.Equal("approved", JsonConvert.DeserializeObject<UserInfo>(status.ToString()).state);
-            Assert.True(connection.NoUIStartApplyConnectionAsync(Service.Host, Service.Port, "link-held", password, true, "", "", "", "", status, message), message.ToString());
+            Assert.True(connection.NoUIStartApplyConnection(Service.Host, Service.Port, "link-held", password, true, "", "", "", "", status, message), message.ToString());
             var request = RequestManager.Instance().GetRequestInfo(Service.Host, "link-held", true);
             Assert.Equal("approved", request.State);
 

@@ -41,7 +41,7 @@ namespace keymanagerV2win_ver2.Modules
 
             // ホスト/ポート接続
             StringBuilder connErrorMessage = connection.GetStringLength("errorMessage");
-            connection.NoUIStartHostConnectionAndVerifyAsync(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), connErrorMessage);
+            connection.NoUIStartHostConnectionAndVerify(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), connErrorMessage);
 
             ConnectResult connectResult = JsonConvert.DeserializeObject<ConnectResult>(connErrorMessage.ToString());
             if (!connectResult.isConnected)
@@ -54,7 +54,7 @@ namespace keymanagerV2win_ver2.Modules
             if (!connectResult.server_cert_verify.isVerified || !connectResult.server_cert_verify.isTrusted)
             {
                 StringBuilder errorMessage = connection.GetStringLength("errorMessage");
-                bool ret = connection.NoUIVerifyAndInstallCACertificationAsync(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), errorMessage);
+                bool ret = connection.NoUIVerifyAndInstallCACertification(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), errorMessage);
 
                 var installCACertificateResult = JsonConvert.DeserializeObject<InstallCACertificateResult>(errorMessage.ToString());
                 if (!ret)
@@ -88,7 +88,7 @@ namespace keymanagerV2win_ver2.Modules
                 passwd += tab + "1" + tab + ApplicationStatus.invitationCode;
             }
 
-            if (connection.NoUIStartUserPasswordConnectionAsync(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), ApplicationStatus.userID, passwd, ApplicationStatus.strageLocation, logonInfo, errorMessage))
+            if (connection.NoUIStartUserPasswordConnection(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), ApplicationStatus.userID, passwd, ApplicationStatus.strageLocation, logonInfo, errorMessage))
             {
                 string userInfo = logonInfo.ToString();
                 m_userInfo = JsonConvert.DeserializeObject<UserInfo>(userInfo);
@@ -105,7 +105,7 @@ namespace keymanagerV2win_ver2.Modules
                 //状態が申請可の場合は申請する
                 if (m_userInfo.state.ToString().Equals("approved"))
                 {
-                    if (!connection.NoUIStartApplyConnectionAsync(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), ApplicationStatus.userID, passwd, ApplicationStatus.strageLocation, "", "", ApplicationStatus.deviceNoteValue, ApplicationStatus.urlSchemeThumbprint, logonInfo, errorMessage))
+                    if (!connection.NoUIStartApplyConnection(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), ApplicationStatus.userID, passwd, ApplicationStatus.strageLocation, "", "", ApplicationStatus.deviceNoteValue, ApplicationStatus.urlSchemeThumbprint, logonInfo, errorMessage))
                     {
                         Logger.AddLog(0, "NoUIMode Error : " + errorMessage.ToString());
                         System.Windows.Application.Current.Shutdown();
@@ -176,7 +176,7 @@ namespace keymanagerV2win_ver2.Modules
             IntPtr ptr = Marshal.SecureStringToGlobalAllocUnicode(ApplicationStatus.password);
             string passwd = Marshal.PtrToStringUni(ptr);
 
-            if (!connection.NoUIStartProcedurePlusAsync(reqInfo, passwd, errorMessage))
+            if (!connection.NoUIStartProcedurePlus(reqInfo, passwd, errorMessage))
             {
                 Logger.AddLog(0, "NoUIMode Error : " + errorMessage.ToString());
                 System.Windows.Application.Current.Shutdown();

@@ -329,9 +329,9 @@ namespace keymanagerV2win_ver2.Modules
 
         public CertificateDetail GetDetailCertificate(string certificateID, string type)
         {
-            bool flag = type.Equals(keymanagerV2win_ver2.Properties.Resources.commonComputer);
+            bool useLocalMachineStore = type.Equals(keymanagerV2win_ver2.Properties.Resources.commonComputer);
             StringBuilder result = GetStringLength("certDetail");
-            getCertificateDetail(flag, certificateID, result);
+            getCertificateDetail(useLocalMachineStore, certificateID, result);
             return JsonConvert.DeserializeObject<CertificateDetail>(result.ToString());
         }
 
@@ -404,7 +404,7 @@ namespace keymanagerV2win_ver2.Modules
             }
         }
 
-        public bool NoUIStartHostConnectionAndVerifyAsync(string host, uint port, StringBuilder connectResult)
+        public bool NoUIStartHostConnectionAndVerify(string host, uint port, StringBuilder connectResult)
         {
             Logger.DebugLog("StartHostConnectionAndVerifyAsync", 0);
             bool ret;
@@ -413,7 +413,7 @@ namespace keymanagerV2win_ver2.Modules
             return ret;
         }
 
-        public bool NoUIVerifyAndInstallCACertificationAsync(string host, uint port, System.Text.StringBuilder resultJSON)
+        public bool NoUIVerifyAndInstallCACertification(string host, uint port, System.Text.StringBuilder resultJSON)
         {
             Logger.DebugLog("VerifyAndInstallCACertificationAsync", 0);
             bool ret;
@@ -438,7 +438,7 @@ namespace keymanagerV2win_ver2.Modules
             return ret;
         }
 
-        public bool NoUIStartUserPasswordConnectionAsync(string host, uint port, string userid, string password, bool strage, StringBuilder status, System.Text.StringBuilder message)
+        public bool NoUIStartUserPasswordConnection(string host, uint port, string userid, string password, bool strage, StringBuilder status, System.Text.StringBuilder message)
         {
             Logger.DebugLog("StartUserPasswordConnectionAsync", 0);
             bool ret;
@@ -447,7 +447,7 @@ namespace keymanagerV2win_ver2.Modules
             return ret;
         }
 
-        public bool NoUIStartApplyConnectionAsync(string host, uint port, string userid, string password, bool strage, string mailaddress, string reason,
+        public bool NoUIStartApplyConnection(string host, uint port, string userid, string password, bool strage, string mailaddress, string reason,
                                                   string deviceNote, string caid, StringBuilder status, System.Text.StringBuilder message)
         {
             Logger.DebugLog("StartApplyConnectionAsync", 0);
@@ -466,7 +466,7 @@ namespace keymanagerV2win_ver2.Modules
             return ret;
         }
 
-        public bool NoUIStartProcedurePlusAsync(RequestInfo requestInfo, string password, StringBuilder message)
+        public bool NoUIStartProcedurePlus(RequestInfo requestInfo, string password, StringBuilder message)
         {
             Logger.DebugLog("StartProcedurePlusAsync", 0);
             bool ret;

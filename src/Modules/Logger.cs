@@ -25,7 +25,7 @@ namespace keymanagerV2win_ver2.Modules
         private const string UsageProcedureResultPageName = "UsageProcedureResultPage";
         private const string WithdrawalLoginPageName = "WithdrawalLoginPage";
         private const string WithdrawalProcedurePageName = "WithdrawalProcedurePage";
-        private const string WithdrawalResultPageNamePageName = "WithdrawalResultPageNamePage";
+        private const string WithdrawalResultPageName = "WithdrawalResultPage";
         private const string NotifyStartPageName = "NotifyStartPage";
         private const string IndicaterPageName = "IndicaterPage";
 

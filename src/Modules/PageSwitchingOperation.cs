@@ -32,7 +32,7 @@ namespace keymanagerV2win_ver2.Modules
         private string UsageProcedureResultPageName = "UsageProcedureResultPage";
         private string WithdrawalLoginPageName = "WithdrawalLoginPage";
         private string WithdrawalProcedurePageName = "WithdrawalProcedurePage";
-        private string WithdrawalResultPageNamePageName = "WithdrawalResultPageNamePage";
+        private string WithdrawalResultPageName = "WithdrawalResultPage";
         private string NotifyStartPageName = "NotifyStartPage";
         /// <summary>
         /// 左ペインのラベル設定
@@ -96,7 +96,7 @@ namespace keymanagerV2win_ver2.Modules
             {
                 setValue = Resources.IdentificationTitle;
             }
-            else if (pageName.Equals(WithdrawalResultPageNamePageName))
+            else if (pageName.Equals(WithdrawalResultPageName))
             {
                 setValue = Resources.WithdrawalResultTitle;
             }
@@ -147,7 +147,7 @@ namespace keymanagerV2win_ver2.Modules
                     applicationPageDockPanel.TryFindResource("LeftPaneLabel");
 
 
-            var num = 0;
+            var index = 0;
             foreach (var s in pageObject)
             {
                 var targetGrid = new Grid();
@@ -159,7 +159,7 @@ namespace keymanagerV2win_ver2.Modules
                 targetCanvas.Width = 30;
                 // Every step except the last gets a connector line down to the next step. A list
                 // of N pages therefore has N-1 lines, and an empty list draws nothing.
-                if (num != pageObject.Count - 1)
+                if (index != pageObject.Count - 1)
                 {
                     var rectangle = new Rectangle();
                     rectangle.Style = leftPaneLineRectangleStyle;
@@ -169,7 +169,7 @@ namespace keymanagerV2win_ver2.Modules
                     rectangle.Name = s + "ProgressLine";
                     // Only connectors below completed steps get the green-to-gray gradient. The
                     // others keep whatever fill the style gives them.
-                    if (num < workingPageIndex)
+                    if (index < workingPageIndex)
                     {
                         LinearGradientBrush lgb = new LinearGradientBrush();
                         lgb.StartPoint = new Point(0, 0);
@@ -198,13 +198,13 @@ namespace keymanagerV2win_ver2.Modules
                 // Icon 04 marks the current step, 01 marks earlier steps and 02 marks later ones.
                 // If workingPageIndex is at or past the count, every step shows as earlier, and a
                 // negative index shows every step as later.
-                if (num == workingPageIndex)
+                if (index == workingPageIndex)
                 {
                     // The relative URIs resolve against the application's base location. The image
                     // files must stay at these paths or the icons appear blank.
                     bi.UriSource = new Uri(@"../Resources/icon_status_04.png", UriKind.Relative);
                 }
-                else if (num < workingPageIndex)
+                else if (index < workingPageIndex)
                 {
                     bi.UriSource = new Uri(@"../Resources/icon_status_01.png", UriKind.Relative);
                 }
@@ -224,7 +224,7 @@ namespace keymanagerV2win_ver2.Modules
                 newLabel.Style = leftPaneLabelStyle;
                 newLabel.Content = LeftPaneSetLabel(s);
                 // Only the current step's label is bold.
-                if (num == workingPageIndex)
+                if (index == workingPageIndex)
                 {
                     newLabel.FontWeight = FontWeights.Bold;
                 }
@@ -235,7 +235,7 @@ namespace keymanagerV2win_ver2.Modules
                 targetGrid.Children.Add(newLabel);
                 progressStackPanel.Children.Add(targetGrid);
 
-                num = num + 1;
+                index = index + 1;
             }
         }
 
@@ -442,7 +442,7 @@ namespace keymanagerV2win_ver2.Modules
             // The withdrawal result page name pairs with WithdrawalProcedureResultPageViewModel.
             // Both withdrawal flows share this result view model.
             ApplicationPageIndex.pageObject.Add(WithdrawalLoginPageName);
-            ApplicationPageIndex.pageObject.Add(WithdrawalResultPageNamePageName);
+            ApplicationPageIndex.pageObject.Add(WithdrawalResultPageName);
 
             ApplicationPageIndex.contentViews = new List<ViewModelBase>();
             ApplicationPageIndex.contentViews.Clear();
@@ -465,7 +465,7 @@ namespace keymanagerV2win_ver2.Modules
             // The invitation withdrawal starts at WithdrawalProcedurePage instead of the login
             // page. Otherwise it matches WithdrawalPageSet.
             ApplicationPageIndex.pageObject.Add(WithdrawalProcedurePageName);
-            ApplicationPageIndex.pageObject.Add(WithdrawalResultPageNamePageName);
+            ApplicationPageIndex.pageObject.Add(WithdrawalResultPageName);
 
             ApplicationPageIndex.contentViews = new List<ViewModelBase>();
             ApplicationPageIndex.contentViews.Clear();

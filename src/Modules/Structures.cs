@@ -213,10 +213,9 @@ namespace keymanagerV2win_ver2.Modules
     public class LeftPaneTransition : FrameworkElement
     {
         /// <summary>
-        /// This private enum hides the outer ApplicationStatus class inside this type; the int
-        /// status arguments of the methods below use these values.
+        /// The int status arguments of the methods below use these values.
         /// </summary>
-        private enum ApplicationStatus
+        private enum ProgressStatus
         {
             Waiting = 0,
             Working = 1,
@@ -257,7 +256,7 @@ namespace keymanagerV2win_ver2.Modules
             Image image = new Image();
             // At the last page, pageIndex + 1 would run past pageObject when the status is
             // Waiting.
-            if(status == (int)ApplicationStatus.Waiting) {
+            if(status == (int)ProgressStatus.Waiting) {
                 // Completeの画像
                 image = UIHelper.FindChild<Image>(stackPanel, ApplicationPageIndex.pageObject[ApplicationPageIndex.pageIndex + 1] + "ProgressImage");
             }
@@ -271,19 +270,19 @@ namespace keymanagerV2win_ver2.Modules
             imageWaiting.BeginInit();
             switch(status)
             {
-                case (int)ApplicationStatus.Waiting:
+                case (int)ProgressStatus.Waiting:
                     imageWaiting.UriSource = new Uri("../Resources/icon_status_02.png", UriKind.Relative);
                     imageWaiting.EndInit();
                     image.Source = imageWaiting;
                     label.FontWeight = FontWeights.Regular;
                     break;
-                case (int)ApplicationStatus.Working:
+                case (int)ProgressStatus.Working:
                     imageWaiting.UriSource = new Uri("../Resources/icon_status_04.png", UriKind.Relative);
                     imageWaiting.EndInit();
                     image.Source = imageWaiting;
                     label.FontWeight = FontWeights.Bold;
                     break;
-                case (int)ApplicationStatus.Completed:
+                case (int)ProgressStatus.Completed:
                     imageWaiting.UriSource = new Uri("../Resources/icon_status_01.png", UriKind.Relative);
                     imageWaiting.EndInit();
                     image.Source = imageWaiting;
@@ -331,7 +330,7 @@ namespace keymanagerV2win_ver2.Modules
             System.Windows.Media.Animation.Storyboard sb = new System.Windows.Media.Animation.Storyboard();
             // Working sweeps both stops from 0 to 1 over 0.3 s, the first starting 0.15 s later,
             // so a band moves across the line; any other status resets both to 0 at once.
-            if(status == (int)ApplicationStatus.Working)
+            if(status == (int)ProgressStatus.Working)
             {
                 animationStart.From = 0.0;
                 animationStart.To = 1.0;
@@ -369,19 +368,19 @@ namespace keymanagerV2win_ver2.Modules
                 ApplicationShowPageProgressImageChange(status);
 
                 if(skipPageIndex == skipPage) {
-                    if(status == (int)ApplicationStatus.Completed) {
-                        ApplicationLineColorChange((int)ApplicationStatus.Working, eventHandler);
+                    if(status == (int)ProgressStatus.Completed) {
+                        ApplicationLineColorChange((int)ProgressStatus.Working, eventHandler);
                     }
                     else {
-                        ApplicationLineColorChange((int)ApplicationStatus.Waiting, eventHandler);
+                        ApplicationLineColorChange((int)ProgressStatus.Waiting, eventHandler);
                     }
                 }
                 else {
-                    if(status == (int)ApplicationStatus.Completed) {
-                        ApplicationLineColorChange((int)ApplicationStatus.Working);
+                    if(status == (int)ProgressStatus.Completed) {
+                        ApplicationLineColorChange((int)ProgressStatus.Working);
                     }
                     else {
-                        ApplicationLineColorChange((int)ApplicationStatus.Waiting);
+                        ApplicationLineColorChange((int)ProgressStatus.Waiting);
                     }
                     ApplicationPageIndex.pageIndex++;
                 }

@@ -11,12 +11,12 @@ namespace keymanagerV2win_ver2.Modules
         /// <summary>
         /// ウィンドウ表示
         /// </summary>
-        public static void ShowOrActivate<ConfigWindow>() where ConfigWindow : Window, new()
+        public static void ShowOrActivate<TWindow>() where TWindow : Window, new()
         {
-            var window = Application.Current.Windows.OfType<ConfigWindow>().FirstOrDefault();
+            var window = Application.Current.Windows.OfType<TWindow>().FirstOrDefault();
             if (null == window)
             {
-                window = new ConfigWindow();
+                window = new TWindow();
                 window.Show();
             }
             else

@@ -92,7 +92,7 @@ namespace keymanagerV2win_ver2.ViewModels
             // The buffer is zeroed and freed only after PtrToStringUni has copied it. The pointer
             // must not be used after this line.
             Marshal.ZeroFreeGlobalAllocUnicode(valuePtr);
-            var status1 = await connection.StartConfirmApprovalAsync(query, password, status, message);
+            var isConfirmed = await connection.StartConfirmApprovalAsync(query, password, status, message);
 
             // status is parsed as UserInfo JSON only after the await.
             var result = JsonConvert.DeserializeObject<UserInfo>(status.ToString());
@@ -104,7 +104,7 @@ namespace keymanagerV2win_ver2.ViewModels
             var isInvitationMode = result?.serviceMode == "invitation";
             // Success moves on to the procedure page. Failure stays here and shows the text held
             // in message.
-            if (status1)
+            if (isConfirmed)
             {
                 NextScreenWithdrawalStartPage();
             }

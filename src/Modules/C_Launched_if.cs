@@ -170,8 +170,7 @@ namespace keymanagerV2win_ver2.Modules {
 
                 foreach(CertificateInfo info in ret ) {
                     if (info.SerialNumberHex == tszSerialNumber) {
-                        CertificateInfo item = info;
-                        tmpCertificateItems.Add(item);
+                        tmpCertificateItems.Add(info);
                     }
                 }
 

@@ -95,7 +95,7 @@ namespace keymanagerV2win_ver2.Modules
                 ApplicationStatus.loginInfo = logonInfo.ToString();
                 ApplicationStatus.deviceNoteTitle = "";
                 ApplicationStatus.deviceNoteValue = "";
-                ApplicationStatus.deviceNote = 0 < m_userInfo.deviceNoteTitle.ToString().Length;
+                ApplicationStatus.deviceNote = 0 < m_userInfo.deviceNoteTitle.Length;
                 if (ApplicationStatus.deviceNote)
                 {
                     ApplicationStatus.deviceNoteTitle = m_userInfo.deviceNoteTitle;
@@ -103,7 +103,7 @@ namespace keymanagerV2win_ver2.Modules
                 }
 
                 //状態が申請可の場合は申請する
-                if (m_userInfo.state.ToString().Equals("approved"))
+                if (m_userInfo.state.Equals("approved"))
                 {
                     if (!connection.NoUIStartApplyConnection(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), ApplicationStatus.userID, passwd, ApplicationStatus.strageLocation, "", "", ApplicationStatus.deviceNoteValue, ApplicationStatus.urlSchemeThumbprint, logonInfo, errorMessage))
                     {
@@ -141,7 +141,7 @@ namespace keymanagerV2win_ver2.Modules
             {
                 ApplicationStatus.deviceNoteTitle = "";
                 ApplicationStatus.deviceNoteValue = "";
-                ApplicationStatus.deviceNote = 0 < acceptInvitationInfo.deviceNoteTitle.ToString().Length;
+                ApplicationStatus.deviceNote = 0 < acceptInvitationInfo.deviceNoteTitle.Length;
                 if (ApplicationStatus.deviceNote)
                 {
                     ApplicationStatus.deviceNoteTitle = acceptInvitationInfo.deviceNoteTitle;
@@ -169,9 +169,8 @@ namespace keymanagerV2win_ver2.Modules
             string userID = ApplicationStatus.userID;
             bool strageLocation = ApplicationStatus.strageLocation;
 
-            RequestInfo reqInfo = new RequestInfo();
             RequestManager rm = RequestManager.Instance();
-            reqInfo = rm.GetRequestInfo(host, userID, strageLocation);
+            RequestInfo reqInfo = rm.GetRequestInfo(host, userID, strageLocation);
 
             IntPtr ptr = Marshal.SecureStringToGlobalAllocUnicode(ApplicationStatus.password);
             string passwd = Marshal.PtrToStringUni(ptr);

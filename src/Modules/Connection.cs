@@ -294,7 +294,6 @@ namespace keymanagerV2win_ver2.Modules
             {
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    Window ParentWindow = Application.Current.MainWindow;
                     tResult = NORDEVANMessageBoxModule.MessageBoxShow(szTitle, szMessage, szOption, szType);
                 }));
             }
@@ -399,7 +398,7 @@ namespace keymanagerV2win_ver2.Modules
                 RequestInfo info = JsonConvert.DeserializeObject<RequestInfo>(result.ToString());
                 if (deviceNote != info.deviceNote)
                 {
-                    keymanagerV2win_ver2.Modules.Connection.setDeviceNote(info.Requestid, deviceNote);
+                    setDeviceNote(info.Requestid, deviceNote);
                 }
             }
         }

@@ -253,7 +253,7 @@ namespace keymanagerV2win_ver2.Modules
         {
             StackPanel   stackPanel   = (StackPanel)UIHelper.FindChild<ApplicationPageDockPanel>(Application.Current.MainWindow, "ApplicationDockPanel").FindName("LeftPaneProgressStackPanel");
 
-            Image image = new Image();
+            Image image;
             // At the last page, pageIndex + 1 would run past pageObject when the status is
             // Waiting.
             if(status == (int)ProgressStatus.Waiting) {
@@ -264,28 +264,27 @@ namespace keymanagerV2win_ver2.Modules
                 // Working, Completedの画像
                 image = UIHelper.FindChild<Image>(stackPanel, ApplicationPageIndex.pageObject[ApplicationPageIndex.pageIndex] + "ProgressImage");
             }
-            Label label = new Label();
-            label = UIHelper.FindChild<Label>(stackPanel, ApplicationPageIndex.pageObject[ApplicationPageIndex.pageIndex] + "LabelName");
-            BitmapImage imageWaiting = new BitmapImage();
-            imageWaiting.BeginInit();
+            Label label = UIHelper.FindChild<Label>(stackPanel, ApplicationPageIndex.pageObject[ApplicationPageIndex.pageIndex] + "LabelName");
+            BitmapImage statusBitmap = new BitmapImage();
+            statusBitmap.BeginInit();
             switch(status)
             {
                 case (int)ProgressStatus.Waiting:
-                    imageWaiting.UriSource = new Uri("../Resources/icon_status_02.png", UriKind.Relative);
-                    imageWaiting.EndInit();
-                    image.Source = imageWaiting;
+                    statusBitmap.UriSource = new Uri("../Resources/icon_status_02.png", UriKind.Relative);
+                    statusBitmap.EndInit();
+                    image.Source = statusBitmap;
                     label.FontWeight = FontWeights.Regular;
                     break;
                 case (int)ProgressStatus.Working:
-                    imageWaiting.UriSource = new Uri("../Resources/icon_status_04.png", UriKind.Relative);
-                    imageWaiting.EndInit();
-                    image.Source = imageWaiting;
+                    statusBitmap.UriSource = new Uri("../Resources/icon_status_04.png", UriKind.Relative);
+                    statusBitmap.EndInit();
+                    image.Source = statusBitmap;
                     label.FontWeight = FontWeights.Bold;
                     break;
                 case (int)ProgressStatus.Completed:
-                    imageWaiting.UriSource = new Uri("../Resources/icon_status_01.png", UriKind.Relative);
-                    imageWaiting.EndInit();
-                    image.Source = imageWaiting;
+                    statusBitmap.UriSource = new Uri("../Resources/icon_status_01.png", UriKind.Relative);
+                    statusBitmap.EndInit();
+                    image.Source = statusBitmap;
                     // isFinish keeps the label bold on the final completed step; otherwise a
                     // completed step reverts to regular weight.
                     if( true == isFinish) {

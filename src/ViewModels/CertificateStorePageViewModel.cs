@@ -193,7 +193,7 @@ namespace keymanagerV2win_ver2.ViewModels
             var leftPaneTransition = new LeftPaneTransition();
             // Passing null means no callback runs after the animation, so the view is switched at
             // once below.
-            leftPaneTransition.ProgressAnimationStart(0, null);
+            leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.back, null);
             // 画面遷移
             _contentControl.ApplicationContentActiveView = ApplicationPageIndex.contentViews[ApplicationPageIndex.pageIndex];
         }
@@ -244,7 +244,7 @@ namespace keymanagerV2win_ver2.ViewModels
             ApplicationStatus.strageLocation = false;
 
             var leftPaneTransition = new LeftPaneTransition();
-            leftPaneTransition.ProgressAnimationStart(2, TransitionEventNextScreen);
+            leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.next, TransitionEventNextScreen);
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace keymanagerV2win_ver2.ViewModels
             ApplicationStatus.strageLocation = true;
 
             var leftPaneTransition = new LeftPaneTransition();
-            leftPaneTransition.ProgressAnimationStart(2, TransitionEventNextScreen);
+            leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.next, TransitionEventNextScreen);
         }
 
         /// <summary>

@@ -165,7 +165,6 @@ namespace keymanagerV2win_ver2.ViewModels
                 {
                     _isProcessing = true;
 
-                    var indicator = new IndicatorModule();
                     ConfigWindowIndicator = Visibility.Visible;
                     // Only the expired flag changes here; the will-expire flag and the day count
                     // are passed through from the fields.
@@ -193,7 +192,7 @@ namespace keymanagerV2win_ver2.ViewModels
                 // Unlike the notify setters, this has no _isInitialized check, so the DLL is
                 // written even while the constructor loads the value. A checked box means "do not
                 // use proxy".
-                setNotUseProxyServerFlag(_proxyCheck ? true : false);
+                setNotUseProxyServerFlag(_proxyCheck);
                 OnPropertyChanged("ProxyCheck");
             }
         }
@@ -211,7 +210,7 @@ namespace keymanagerV2win_ver2.ViewModels
                 _useSameKeySetCheck = value;
                 // Also writes to the DLL without an _isInitialized check, so the constructor
                 // writes the loaded value back.
-                setUseSameKeySetFlag(_useSameKeySetCheck ? true : false);
+                setUseSameKeySetFlag(_useSameKeySetCheck);
                 OnPropertyChanged("UseSameKeySetCheck");
             }
         }
@@ -236,7 +235,6 @@ namespace keymanagerV2win_ver2.ViewModels
                     {
                         _isProcessing = true;
 
-                        var indicator = new IndicatorModule();
                         ConfigWindowIndicator = Visibility.Visible;
                         // The box's TextChanged handler lets only whole numbers from 1 to 120
                         // through, so the parse does not throw with _isProcessing set.
@@ -294,12 +292,10 @@ namespace keymanagerV2win_ver2.ViewModels
 
             var connection = new Connection();
             var config = connection.GetCustomConfig();
-            IntPtr fNotifyWillExpire = IntPtr.Zero;
-
             // Each flag gets one byte and is read back as a byte, where 1 means true and any other
             // value means false. pDays is read as a 32-bit int from a 1024-byte buffer.
             IntPtr fNotifyIsExpired = Marshal.AllocHGlobal(1);
-            fNotifyWillExpire = Marshal.AllocHGlobal(1);
+            IntPtr fNotifyWillExpire = Marshal.AllocHGlobal(1);
             IntPtr pDays = Marshal.AllocHGlobal(1024);
             getSettingNotifyDefaultValue(fNotifyIsExpired, fNotifyWillExpire, pDays);
 
@@ -402,7 +398,6 @@ namespace keymanagerV2win_ver2.ViewModels
             // The message is split on '_' into the text before and after the link. Example: "A_B"
             // gives "A", then the link, then "B".
             var str = contents.Split('_');
-            string msg = string.Format(contents, link);
             var mainWindow = System.Windows.Application.Current.Windows.OfType<Window>().FirstOrDefault(w => w is MainWindow);
             var buttonsmsgbox = new NORDEVANMessageBox();
             // メッセージを表示

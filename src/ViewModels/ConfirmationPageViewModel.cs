@@ -182,7 +182,7 @@ namespace keymanagerV2win_ver2.ViewModels
             //内部ページカウンタを戻す
             ApplicationPageIndex.pageIndex -= 1;
             LeftPaneTransition leftPaneTransition = new LeftPaneTransition();
-            leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.back, null, (int)PageProgressImageChoice.circleStatusBarInputUserIDPassword);
+            leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.back, null, PageProgressImageChoice.circleStatusBarInputUserIDPassword);
 
             //前ページに切り替え
             _contentControl.ApplicationContentActiveView = ApplicationPageIndex.contentViews[ApplicationPageIndex.pageIndex];
@@ -246,7 +246,7 @@ namespace keymanagerV2win_ver2.ViewModels
             LeftPaneTransition leftPaneTransition = new LeftPaneTransition();
             // On success the flag stays set until TransitionEventNextScreen runs after the
             // animation, so clicks during the animation are ignored.
-            leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.nextApplyComplete, TransitionEventNextScreen, (int)PageProgressImageChoice.circleStatusBarApplyComplete);
+            leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.nextApplyComplete, TransitionEventNextScreen, PageProgressImageChoice.circleStatusBarApplyComplete);
         }
         //ページ切り替え
         private void TransitionEventNextScreen(object e, EventArgs _)

@@ -143,7 +143,7 @@ namespace keymanagerV2win_ver2.ViewModels
             //内部ページカウンタを戻す
             ApplicationPageIndex.pageIndex -= 1;
             LeftPaneTransition leftPaneTransition = new LeftPaneTransition();
-            leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.back, null, (int)PageProgressImageChoice.circleStatusBarInputReason);
+            leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.back, null, PageProgressImageChoice.circleStatusBarInputReason);
 
             //前ページに切り替え
             _contentControl.ApplicationContentActiveView = ApplicationPageIndex.contentViews[ApplicationPageIndex.pageIndex];
@@ -187,7 +187,7 @@ namespace keymanagerV2win_ver2.ViewModels
                 //確認ページに切り替え
                 LeftPaneTransition leftPaneTransition = new LeftPaneTransition();
                 // The flag stays set until TransitionEventNextScreen runs after the animation.
-                leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.nextConfirmation, TransitionEventNextScreen, (int)PageProgressImageChoice.circleStatusBarInputUserIDPassword);
+                leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.nextConfirmation, TransitionEventNextScreen, PageProgressImageChoice.circleStatusBarInputUserIDPassword);
             }
             
         }
@@ -247,7 +247,7 @@ namespace keymanagerV2win_ver2.ViewModels
 
                 //確認ページに切り替え
                 LeftPaneTransition leftPaneTransition = new LeftPaneTransition();
-                leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.nextConfirmation, TransitionEventNextScreen, (int)PageProgressImageChoice.circleStatusBarInputUserIDPassword);
+                leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.nextConfirmation, TransitionEventNextScreen, PageProgressImageChoice.circleStatusBarInputUserIDPassword);
             }
         }
 

@@ -235,7 +235,7 @@ namespace keymanagerV2win_ver2.ViewModels
             Logger.AddScreenTransitionLog(Resources.logOperationPageInputHost, Resources.logOperationPageStrageSelect);
             //ストレージ判定
             LeftPaneTransition leftPaneTransition = new LeftPaneTransition();
-            leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.next, TransitionEventNextScreen, (int)PageProgressImageChoice.circleStatusBarStorageSelect);
+            leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.next, TransitionEventNextScreen, PageProgressImageChoice.circleStatusBarStorageSelect);
         }
 
         //ページ切り替え

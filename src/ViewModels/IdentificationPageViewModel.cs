@@ -132,7 +132,7 @@ namespace keymanagerV2win_ver2.ViewModels
             ApplicationStatus.loginInfo = status.ToString();
             ApplicationStatus.deviceNoteTitle = "";
             ApplicationStatus.deviceNoteValue = "";
-            ApplicationStatus.deviceNote = 0 < userInfo.deviceNoteTitle.ToString().Length;
+            ApplicationStatus.deviceNote = 0 < userInfo.deviceNoteTitle.Length;
             if (ApplicationStatus.deviceNote)
             {
                 ApplicationStatus.deviceNoteTitle = userInfo.deviceNoteTitle;
@@ -144,7 +144,7 @@ namespace keymanagerV2win_ver2.ViewModels
             }
 
             string state = userInfo.state.ToString();
-            bool isInvitation = userInfo.serviceMode.ToString().Equals("invitation");
+            bool isInvitation = userInfo.serviceMode.Equals("invitation");
 
             //申請可の場合はここで申請する
             if (!isInvitation && state.Equals("approved"))

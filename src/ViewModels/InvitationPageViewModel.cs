@@ -108,7 +108,7 @@ namespace keymanagerV2win_ver2.ViewModels
             AcceptInvitationInfo info = JsonConvert.DeserializeObject<AcceptInvitationInfo>(status.ToString());
             ApplicationStatus.deviceNoteTitle = "";
             ApplicationStatus.deviceNoteValue = "";
-            ApplicationStatus.deviceNote = 0 < info.deviceNoteTitle.ToString().Length;
+            ApplicationStatus.deviceNote = 0 < info.deviceNoteTitle.Length;
             if (ApplicationStatus.deviceNote)
             {
                 ApplicationStatus.deviceNoteTitle = info.deviceNoteTitle;

@@ -119,7 +119,7 @@ namespace keymanagerV2win_ver2.ViewModels
             // invitation with the stored login info.
             if (connectionResult)
             {
-                if (userInfo.state.ToString().Equals("approved"))
+                if (userInfo.state.Equals("approved"))
                 {
                     //識別情報入力結果画面を表示
                     bool requestThumbprint = await connection.StartApplyConnectionAsync(ApplicationStatus.host, uint.Parse(ApplicationStatus.port), ApplicationStatus.userID, szPassword, ApplicationStatus.strageLocation, "", "", ApplicationStatus.deviceNoteValue, ApplicationStatus.urlSchemeThumbprint, status, message);

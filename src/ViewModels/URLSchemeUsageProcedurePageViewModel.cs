@@ -351,8 +351,7 @@ namespace keymanagerV2win_ver2.ViewModels
             StringBuilder status = tConnection.GetStringLength("logonInfo");
             // The password is copied into unmanaged memory and then into a managed string to be
             // passed on.
-            IntPtr bstr = IntPtr.Zero;
-            bstr = Marshal.SecureStringToGlobalAllocUnicode(ApplicationStatus.password);
+            IntPtr bstr = Marshal.SecureStringToGlobalAllocUnicode(ApplicationStatus.password);
             string szPassword = Marshal.PtrToStringUni(bstr);
             string szUrlSchemeMode = ApplicationStatus.urlSchemeMode;
             // For a link launch, the tab-separated flag and invitation code are appended to the
@@ -370,7 +369,7 @@ namespace keymanagerV2win_ver2.ViewModels
                 ApplicationStatus.deviceNoteValue = "";
                 // A non-empty device-note title means the server wants a note; the flag and both
                 // values are reset first so an earlier sign-in leaves nothing behind.
-                if (0 < _userInfo.deviceNoteTitle.ToString().Length)
+                if (0 < _userInfo.deviceNoteTitle.Length)
                 {
                     ApplicationStatus.deviceNote = true;
                     ApplicationStatus.deviceNoteTitle = _userInfo.deviceNoteTitle;
@@ -380,7 +379,7 @@ namespace keymanagerV2win_ver2.ViewModels
                     ApplicationStatus.deviceNote = false;
                 // Only an approved state applies right away; any other state is handled by
                 // InvitationConnect.
-                if (_userInfo.state.ToString().Equals("approved"))
+                if (_userInfo.state.Equals("approved"))
                 {
                     if (!await tConnection.StartApplyConnectionAsync(ApplicationStatus.host, UInt32.Parse(ApplicationStatus.port), ApplicationStatus.userID, szPassword,
                                                                 ApplicationStatus.strageLocation, "", "", ApplicationStatus.deviceNoteValue, ApplicationStatus.urlSchemeThumbprint, status, message))
@@ -426,8 +425,8 @@ namespace keymanagerV2win_ver2.ViewModels
             }
             else
             {
-                // The null check matters because an absent state would throw on ToString.
-                if (!string.IsNullOrEmpty(_userInfo.state) && _userInfo.state.ToString().Equals("approved"))
+                // The null check matters because an absent state would throw on Equals.
+                if (!string.IsNullOrEmpty(_userInfo.state) && _userInfo.state.Equals("approved"))
                 {
                     if (ApplicationStatus.deviceNote == true)
                     {
@@ -448,7 +447,7 @@ namespace keymanagerV2win_ver2.ViewModels
                     {
                         ApplicationStatus.deviceNoteTitle = "";
                         ApplicationStatus.deviceNoteValue = "";
-                        if (0 < _info.deviceNoteTitle.ToString().Length)
+                        if (0 < _info.deviceNoteTitle.Length)
                         {
                             ApplicationStatus.deviceNote = true;
                             ApplicationStatus.deviceNoteTitle = _info.deviceNoteTitle;
@@ -489,10 +488,8 @@ namespace keymanagerV2win_ver2.ViewModels
             string userID = ApplicationStatus.userID;
             bool tokenRegister = ApplicationStatus.strageLocation;
             RequestManager requestMessageInstance = RequestManager.Instance();
-            RequestInfo requestMessage = new RequestInfo();
-            requestMessage = requestMessageInstance.GetRequestInfo(host, userID, tokenRegister);
-            IntPtr bstr = IntPtr.Zero;
-            bstr = Marshal.SecureStringToGlobalAllocUnicode(ApplicationStatus.password);
+            RequestInfo requestMessage = requestMessageInstance.GetRequestInfo(host, userID, tokenRegister);
+            IntPtr bstr = Marshal.SecureStringToGlobalAllocUnicode(ApplicationStatus.password);
             string szPassword = Marshal.PtrToStringUni(bstr);
             if (!await tConnection.StartProcedurePlusAsync(requestMessage, szPassword, message))
             {

@@ -99,7 +99,7 @@ namespace keymanagerV2win_ver2.ViewModels
             pConnection.Set_DeviceNote_to_Request(ApplicationStatus.deviceNoteValue);
             Logger.AddScreenTransitionLog(Resources.logOperationPageDeviceNote, Resources.logOperationPageInputUserIDPassword);
             LeftPaneTransition transition = new LeftPaneTransition();
-            transition.ProgressAnimationStart(2, TransitionEventNextScreen, 0);
+            transition.ProgressAnimationStart(progressAnimationOperation.next, TransitionEventNextScreen, 0);
         }
         void TransitionEventNextScreen(object sender, EventArgs e)
         {
@@ -137,7 +137,7 @@ namespace keymanagerV2win_ver2.ViewModels
             pConnection.Set_DeviceNote_to_Request(ApplicationStatus.deviceNoteValue);
             Logger.AddScreenTransitionLog(Resources.logOperationPageDeviceNote, Resources.logOperationPageConfirm);
             LeftPaneTransition transition = new LeftPaneTransition();
-            transition.ProgressAnimationStart(2, TransitionEventNextScreen, 0);
+            transition.ProgressAnimationStart(progressAnimationOperation.next, TransitionEventNextScreen, 0);
         }
         private void LoadedDelegate()
         {

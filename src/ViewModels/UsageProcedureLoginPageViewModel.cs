@@ -103,7 +103,7 @@ namespace keymanagerV2win_ver2.ViewModels
             ApplicationStatus.loginInfo = status.ToString();
             ApplicationStatus.deviceNoteTitle = "";
             ApplicationStatus.deviceNoteValue = "";
-            ApplicationStatus.deviceNote = 0 < userInfo.deviceNoteTitle.ToString().Length;
+            ApplicationStatus.deviceNote = 0 < userInfo.deviceNoteTitle.Length;
             if (ApplicationStatus.deviceNote)
             {
                 ApplicationStatus.deviceNoteTitle = userInfo.deviceNoteTitle;
@@ -113,13 +113,13 @@ namespace keymanagerV2win_ver2.ViewModels
             // The state decides first, as in the link flow. The invitation and unapproved pages
             // are not in the page list; pageIndex stays on this page, so the start page still
             // follows it.
-            if (userInfo.state.ToString().Equals(State.Approved))
+            if (userInfo.state.Equals(State.Approved))
             {
                 Logger.AddScreenTransitionLog(Resources.logOperationPageInputUserIDPassword, Resources.logOperationPageProcedure);
                 LeftPaneTransition leftPaneTransition = new LeftPaneTransition();
                 leftPaneTransition.ProgressAnimationStart(progressAnimationOperation.next, TransitionEventNextScreen);
             }
-            else if (userInfo.serviceMode.ToString().Equals(epsapInfoValue.invitation))
+            else if (userInfo.serviceMode.Equals(epsapInfoValue.invitation))
             {
                 Logger.AddScreenTransitionLog(Resources.logOperationPageInputUserIDPassword, Resources.logOperationPageInvitation);
                 _contentControl.ApplicationContentActiveView = new UsageProcedureInvitationPageViewModel();
